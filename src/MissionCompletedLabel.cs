@@ -1,0 +1,57 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using WelbeVel.Events;
+
+/// <summary>
+/// Slides a banner in when a mission is completed, holds it, then slides it back.
+/// </summary>
+public class MissionCompletedLabel : MonoBehaviour {
+
+    [SerializeField]
+    private RectTransform missionCompletedContainer;
+    [SerializeField]
+    private Text missionTitle;
+    [SerializeField]
+    private float transitionTime;
+    [SerializeField]
+    private float timeToStayInScreen;
+    [SerializeField]
+    private float startY, endY;
+
+    private void OnEnable()
+    {
+        EventSystem.Instance.AddListener <MissionCompletionEvent>(HandleMissionComplesionEvent);
+    }
+
+    private void OnDisable()
+    {
+        EventSystem.Instance.RemoveListener<MissionCompletionEvent>(HandleMissionComplesionEvent);
+    }
+
+    private void Start()
+    {
+        missionCompletedContainer.position = new Vector3(missionCompletedContainer.position.x, startY, missionCompletedContainer.position.z);
+    }
+
+    private void HandleMissionComplesionEvent(MissionCompletionEvent e)
+    {
+        // Events for missions not in the Completed state show nothing.
+        if (e.TheMission.CompletedState == Mission.Completion.Completed)
+        {
+            missionTitle.text = "Mission Completed:\n" + e.TheMission.NameOfMission;
+            // Snaps back to the start first, so a new completion starts from the same place.
+            missionCompletedContainer.position = new Vector3(missionCompletedContainer.position.x, startY, missionCompletedContainer.position.z);
+            LeanTween.move(missionCompletedContainer, new Vector3(missionCompletedContainer.localPosition.x, endY, missionCompletedContainer.localPosition.z), transitionTime);
+            // Waits for the slide-in plus the hold time before sliding back out.
+            StartCoroutine(goBack(transitionTime + timeToStayInScreen));
+        }
+    }
+
+    private IEnumerator goBack(float time)
+    {
+        yield return new WaitForSeconds(time);
+        LeanTween.move(missionCompletedContainer, new Vector3(missionCompletedContainer.localPosition.x, startY, missionCompletedContainer.localPosition.z), transitionTime);
+    }
+}
