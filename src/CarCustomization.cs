@@ -373,7 +373,7 @@ public class CarCustomization : ScriptableObject
 		
 		// Every Customize method reads currentBehaviour, so this must be set before CustomizeCar
 		// runs.
-		currentBehaviour = Car.ForceSaveComponent<CustomizeBehaviour>();
+		currentBehaviour = UtilityFunctions.ForceSaveComponent<CustomizeBehaviour>(Car);
 		
 		CustomizeCar(true, selectedPaint, selectedDecal, selectedRoofAccesory, selectedWheel, wheelColor, selectedGlass, selectedNeon, licensePlateText);
 		

@@ -1,8 +1,6 @@
-using UnityStandardAssets.Cameras;
 using UnityEngine;
 using WelbeVel.Events;
 using System.Collections.Generic;
-using AssemblyCSharp;
 
 /// <summary>
 /// This is the core of the game with is handling the logic behind a level.
@@ -244,7 +242,7 @@ public class LevelHandler : MonoBehaviour
     /// </summary>
     private void HandleRestartEvent(RestartEvent e)
     {
-        EventSystem.Instance.Raise(new Bus_UI.RequestSwitchPanelEvent(Bus_UI.TypeOfPanel.GAME_SCREEN_CONTROLS));
+        EventSystem.Instance.Raise(new Bus_UI.RequestSwitchPanelEvent(Bus_UI.TypeOfPanel.GAME_SCREEN_CONTROLS, false));
         DestroyCurrentLevel();
 
         Start();
@@ -363,6 +361,9 @@ public class LevelHandler : MonoBehaviour
                 theTrafficManager.PlayerCar = currentCar.transform;
             }
             theControllsHandler.SwitchEnabledStateButton(false);
+            theDriver = Singleton<CustomizationManager>.Instance.CurrentDriver.InstantiateDriverClass();
+            theDriver.MySeat = truckPlayerVariables.PlaceForDriverToSit;
+            theDriver.SitDown(false);
         }
         else
         {
@@ -409,6 +410,7 @@ public class LevelHandler : MonoBehaviour
 
             // This starts the first level part, since currentLevelNum is 0 here.
             SetNextParkingSpot();
+            CheckMissions(Mission.CheckTime.CheckAtStartOfGame);
         }
         else
         {
@@ -460,6 +462,9 @@ public class LevelHandler : MonoBehaviour
         // frozen.
         if (pause) return;
 
+        if (theDriver != null)
+            theDriver.AnimatedPersonUpdate();
+
         if (currentLevel != null)
         {
             switch (currentLevelState)
@@ -472,6 +477,7 @@ public class LevelHandler : MonoBehaviour
                         UpdateLevelTime();
                     }
                     UpdateBrake();
+                    CheckMissions(Mission.CheckTime.CheckDuringGameUpdate);
                     break;
             }
         }
@@ -482,6 +488,7 @@ public class LevelHandler : MonoBehaviour
     {
         if (currentLevelPart != null)
         {
+            RewardPlayer(currentLevel.MyDifficulty.HappinessRewardForRidingThroughGreenLight, currentLevel.MyDifficulty.GoldRewardForRidingThroughGreenLight, "Through a green light!");
         }
     }
 
@@ -489,6 +496,7 @@ public class LevelHandler : MonoBehaviour
     {
         if (currentLevelPart != null)
         {
+            RewardPlayer(-currentLevel.MyDifficulty.HappinessPenaltyForRidingThroughRedLight, -currentLevel.MyDifficulty.GoldPenaltyForRidingThroughRedLight, "Through a red light!");
         }
     }
 
@@ -664,7 +672,7 @@ public class LevelHandler : MonoBehaviour
                         // refers to the car just parked.
                         UtilityFunctions.ChangeActiveState(currentLevelPart.carParkingSpot[currentCar].gameObject, false);
                         currentCar++;
-                        carController.Controller.DisableRigidBody();
+                        DisableRigidBody(carController.Controller, true);
                         carController = null;
                         Singleton<AudioManager>.Instance.PlayCheckPoint();
                         Invoke("SetNextParkingSpot", 1.5f);
@@ -694,7 +702,7 @@ public class LevelHandler : MonoBehaviour
         // list.
         if (currentLevelNum >= currentLevel.TheLevelParts.Count)
         {
-            currentController.DisableRigidBody();
+            DisableRigidBody(currentController, true);
             EndLevel(true);
             return;
         }
@@ -780,7 +788,7 @@ public class LevelHandler : MonoBehaviour
         // This check is repeated because the branches above may have advanced past the last part.
         if (currentLevelNum >= currentLevel.TheLevelParts.Count)
         {
-            currentController.DisableRigidBody();
+            DisableRigidBody(currentController, true);
             EndLevel(true);
         }
     }
@@ -832,7 +840,7 @@ public class LevelHandler : MonoBehaviour
     {
         currentLevelState = LevelState.InGame;
         setCameraPosition(0);
-        EventSystem.Instance.Raise(new Bus_UI.RequestSwitchPanelEvent(Bus_UI.TypeOfPanel.GAME_SCREEN_CONTROLS));
+        EventSystem.Instance.Raise(new Bus_UI.RequestSwitchPanelEvent(Bus_UI.TypeOfPanel.GAME_SCREEN_CONTROLS, false));
         SetNextParkingSpot();
     }
 
@@ -908,6 +916,16 @@ public class LevelHandler : MonoBehaviour
             onTime--;
             theDashboardHandler.UpdatePassengerCounter(onTime);
         }
+        // This is called exactly when a level part ends.
+        CheckMissions(Mission.CheckTime.CheckAtEndOfLevelPart);
+    }
+
+    /// <summary>
+    /// Hands the level's figures to the missions that are checked at this time.
+    /// </summary>
+    private void CheckMissions(Mission.CheckTime checkTime, bool finishedLevel = false, bool finishedLevelPack = false)
+    {
+        Singleton<MissionManager>.Instance.CheckMissionsDuringGameTime(finishedLevel, finishedLevelPack, totalAmountOfMistakes, totalAmountOfPassengersTransported, (int)currentController.speed, (int)totalTimeForLevel, (int)currentLevelPart.TimeForThisLevelPart, (int)currentHappiness, checkTime);
     }
 
     private void EndLevel(bool lost)
@@ -989,14 +1007,18 @@ public class LevelHandler : MonoBehaviour
 
         Singleton<SaveScore>.Instance.Money += totalScore;
 
-        EventSystem.Instance.Raise(new Bus_UI.RequestSwitchPanelEvent(Bus_UI.TypeOfPanel.GAME_SCREEN_WIN));
+        EventSystem.Instance.Raise(new Bus_UI.RequestSwitchPanelEvent(Bus_UI.TypeOfPanel.GAME_SCREEN_WIN, false));
 
         if (theLevelCompletePanel != null)
         {
             theLevelCompletePanel.SetLevelCompleteScreen(0, timeBonus, 0, (int)(totalPenaltyAmount + totalGoldBonusAmount), totalScore);
         }
 
-
+        // The level no longer runs in game; the missions get their last check, then are reset.
+        currentLevelState = LevelState.FinishedLevel;
+        CheckMissions(Mission.CheckTime.CheckAtEndOfLevel, true, currentLevelIsLastLevel);
+        if (currentLevelIsLastLevel)
+            CheckMissions(Mission.CheckTime.CheckAtEndOfLevelPack, true, true);
         Singleton<MissionManager>.Instance.CompleteMissions();
     }
 
@@ -1005,7 +1027,7 @@ public class LevelHandler : MonoBehaviour
         if (currentLevelIsLastLevel)
         {
             // return to mainmenu/level selecter with different windows
-            EventSystem.Instance.Raise(new SelectLevelPackEvent(false));
+            EventSystem.Instance.Raise(new SelectLevelPackEvent(false, 0, true, true));
             Singleton<GameManager>.Instance.ForcedStartingPanel = Bus_UI.TypeOfPanel.LEVEL_SELECT;
             EventSystem.Instance.Raise(new Bus_UI.RequestSwitchSceneEvent(Bus_UI.TypeOfScene.MAIN_MENU));
         }

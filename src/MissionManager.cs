@@ -74,8 +74,8 @@ public class MissionManager : Singleton<MissionManager>
 	/// </summary>
 	public void Initialize()
 	{
-		// The buckets are rebuilt from currentMissions as it stands here. A daily mission added by
-		// the next call is not in any bucket until this runs again.
+		// The buckets are built from currentMissions as it stands here. A daily mission added by
+		// the next call rebuilds them, so it is checked like the others.
 		ResetCurrentMissionsInMissionsSeperated();
 		CheckForDailyMissions();
 		ResetMissionsCompletion();
@@ -181,6 +181,7 @@ public class MissionManager : Singleton<MissionManager>
 				missionToBecomeNew.CompletedState	= Mission.Completion.Completable;
 				currentMissions.Add( missionToBecomeNew );
 				currentDailyMission					= missionToBecomeNew;
+				ResetCurrentMissionsInMissionsSeperated();
 
 				// Save
 				SaveScore.Instance.SaveMissionData();

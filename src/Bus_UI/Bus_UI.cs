@@ -35,7 +35,7 @@ namespace Bus_UI
     /// <summary>
     /// This button blinks when not selected.
     /// </summary>
-    public class BlinkingButton : OverrideButton
+    public class BlinkingColorButton : OverrideButton
     {
         [SerializeField]
         private float timeTillBlink = 0.5f;

@@ -48,16 +48,16 @@ namespace Bus_UI
 		/// </summary>
 		new void OnEnable()
 		{
-			EventSystem.Instance.AddListener<Bus_UI.SelectGarageEvent>(HandleGarageEvent);
-			EventSystem.Instance.AddListener<Bus_UI.SelectTypeOfCustomization>(HandleSelectTypeOfCustomization);
+			EventSystem.Instance.AddListener<SelectGarageEvent>(HandleGarageEvent);
+			EventSystem.Instance.AddListener<SelectTypeOfCustomization>(HandleSelectTypeOfCustomization);
 			EventSystem.Instance.AddListener<Bus_UI.SucceededSwitchPanelEvent>(HandleChangePanelEvent);
 			EventSystem.Instance.AddListener<WelbeVel.Events.FacebookEvent>(HandleFacebookButton);
 		}
 
 		new void OnDisable()
 		{
-			EventSystem.Instance.RemoveListener<Bus_UI.SelectGarageEvent>(HandleGarageEvent);
-			EventSystem.Instance.RemoveListener<Bus_UI.SelectTypeOfCustomization>(HandleSelectTypeOfCustomization);
+			EventSystem.Instance.RemoveListener<SelectGarageEvent>(HandleGarageEvent);
+			EventSystem.Instance.RemoveListener<SelectTypeOfCustomization>(HandleSelectTypeOfCustomization);
 			EventSystem.Instance.RemoveListener<Bus_UI.SucceededSwitchPanelEvent>(HandleChangePanelEvent);
 			EventSystem.Instance.RemoveListener<WelbeVel.Events.FacebookEvent>(HandleFacebookButton);
 		}

@@ -24,7 +24,7 @@ namespace Bus_UI {
 		UnityEngine.UI.Text totalGoldEarnedText;
 
 		[UnityEngine.SerializeField]
-		vg_banner theHouseAd;
+		HouseAd theHouseAd;
 
 		[UnityEngine.SerializeField]
 		UnityEngine.Color bonus;

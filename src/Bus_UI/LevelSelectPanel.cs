@@ -2,7 +2,6 @@ namespace Bus_UI {
 	using UnityEngine;
 	using UnityEngine.UI;
 	using WelbeVel.Events;
-	using KGFUtils;
 	using System;
 
 	/// <summary>

@@ -38,12 +38,12 @@ namespace Bus_UI {
 
 		new void OnEnable()
 		{
-			EventSystem.Instance.AddListener<Bus_UI.MissionCompletionEvent>(HandleMissionComplesionEvent);
+			EventSystem.Instance.AddListener<MissionCompletionEvent>(HandleMissionComplesionEvent);
 		}
 
 		new void OnDisable()
 		{
-			EventSystem.Instance.RemoveListener<Bus_UI.MissionCompletionEvent>(HandleMissionComplesionEvent);
+			EventSystem.Instance.RemoveListener<MissionCompletionEvent>(HandleMissionComplesionEvent);
 		}
 
 		public override bool Show()

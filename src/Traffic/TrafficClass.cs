@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using WayPointManager;
+using Line = Traffic.WayPointManager.Line;
 
 namespace Traffic
 {

@@ -1,13 +1,12 @@
 using UnityEngine;
 using System.Collections.Generic;
-using WayPointManager;
 using WelbeVel.Events;
 
 namespace Traffic
 {
 	/// <summary>
-	/// Spawns and removes car and pedestrian traffic around the player each frame; nothing is done
-	/// while the game is paused.
+	/// Spawns and removes car, pedestrian and train traffic around the player each frame; nothing
+	/// is done while the game is paused.
 	/// </summary>
 	public class TrafficManager : MonoBehaviour
 	{
@@ -24,7 +23,7 @@ namespace Traffic
 		}
 
 		[SerializeField]
-		private WayPointManager.WayPointManager theWayPointManager;
+		private WayPointManager theWayPointManager;
 
 		public static TrafficManager Instance { get; private set; }
 		private void Awake()
@@ -56,6 +55,7 @@ namespace Traffic
 			Singleton<PrefabPoolManager>.Instance.SetAllPrefabsInactive();
 			carTraffic.ReInitialize();
 			pedestrianTraffic.ReInitialize();
+			trainTraffic.ReInitialize();
 		}
 
 		private void Start()
@@ -64,6 +64,7 @@ namespace Traffic
 			// RandomizeLocation.
 			carTraffic.Initialize(TrafficGroup.TypeOfTraffic.None);
 			pedestrianTraffic.Initialize(TrafficGroup.TypeOfTraffic.Pedestrian);
+			trainTraffic.Initialize(TrafficGroup.TypeOfTraffic.Train);
 		}
 
 		private void Update()
@@ -76,6 +77,8 @@ namespace Traffic
 			UpdateTrafficGroup(carTraffic);
 
 			UpdateTrafficGroup(pedestrianTraffic);
+
+			UpdateTrafficGroup(trainTraffic);
 		}
 
 		private void UpdateTrafficGroup(TrafficGroup theTraffic)
@@ -209,6 +212,11 @@ namespace Traffic
 						wayPoints = theWayPointManager.PedestriansWayPointList;
 						break;
 					}
+				case TrafficGroup.TypeOfTraffic.Train:
+					{
+						wayPoints = theWayPointManager.TrainWayPointList;
+						break;
+					}
 				default:
 					{
 						return null;
@@ -326,7 +334,8 @@ namespace Traffic
 				/// </summary>
 				None = 0,
 				Cars = 0,
-				Pedestrian = 1
+				Pedestrian = 1,
+				Train = 2
 			}
 		}
 

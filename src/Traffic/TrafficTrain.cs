@@ -2,12 +2,11 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using WelbeVel.Events;
-using WayPointManager;
 
 namespace Traffic
 {
 	/// <summary>
-	/// Engine part of a train: carts are spawned in a row ahead of it and follow the lines the
+	/// Engine part of a train: carts are spawned in a row behind it and follow the lines the
 	/// engine takes. Everything stays hidden and without collision until a cart turns itself on.
 	/// </summary>
 	public class TrafficTrain : TrafficClass
@@ -40,14 +39,11 @@ namespace Traffic
 
 		public override void Initialize(WayPoint _startWayPoint, Transform _playerCar, TrafficManager _theTrafficManager)
 		{
-			base.Initialize(_startWayPoint, _playerCar, _theTrafficManager);
-
+			// Set before base.Initialize, so the first line is already chosen as a train line.
 			car = false;
 			train = true;
 			pedestrian = false;
-			// Set after base.Initialize, so the first line was chosen with the train flag from the
-			// previous spawn.
-			move = false;
+			base.Initialize(_startWayPoint, _playerCar, _theTrafficManager);
 
 			// Carts from an earlier use of this pooled object are destroyed before new ones are
 			// built.
@@ -72,7 +68,7 @@ namespace Traffic
 				}
 
 				// Offsets add half of each cart length; with an engine 10 long and carts 6 long,
-				// cart 0 is 8 ahead and cart 1 has 11 as its half-length sum.
+				// cart 0 is 8 behind and cart 1 has 11 as its half-length sum.
 				float forwardDistanceFromLastCart = myBounds.size.z * 0.5f;
 				for (int i = 0; i < amountOfCarts; i++)
 				{
@@ -90,8 +86,11 @@ namespace Traffic
 					TrafficTrainCart newCart = theNewCart.GetComponent<TrafficTrainCart>();
 					forwardDistanceFromLastCart += newCart.MyBounds.size.z * 0.5f;
 
-					theNewCart.transform.position = transform.position + transform.forward * forwardDistanceFromLastCart;
+					theNewCart.transform.position = transform.position - transform.forward * forwardDistanceFromLastCart;
 
+					// Each cart heads for the start waypoint and then takes the engine's first line.
+					newCart.Initialize(_startWayPoint, _playerCar, _theTrafficManager);
+					newCart.NextLines.Add(currentLine);
 					myTrainCarts.Add(newCart);
 				}
 			}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using WayPointManager;
+using Line = Traffic.WayPointManager.Line;
 
 namespace Traffic
 {
@@ -20,12 +20,12 @@ namespace Traffic
 		private List<Line> nextLines = new List<Line>();
 		public List<Line> NextLines { get { return nextLines; } }
 
-		private bool reachedBegin = true;
+		private bool reachedBegin = false;
 		public bool ReachedBegin { get { return reachedBegin; } }
 
 		public bool ReachedEnd { get { return reachedEnd; } }
 
-		public void Start()
+		public void Awake()
 		{
 			Collider cart = GetComponent<Collider>();
 			myBounds = cart.bounds;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MissionScripts;
 
 namespace Traffic
 {
@@ -30,6 +29,7 @@ namespace Traffic
 
 		private bool trainComing;
 		private bool gatesClosed;
+		private int trainPartsInside;
 
 		private BaseParkingGate eventGate;
 		// Use this for initialization
@@ -75,9 +75,9 @@ namespace Traffic
 							theGate.Close();
 						}
 						gatesClosed = true;
-						// The open countdown is set from the close delay here, then reset to its
-						// own base value in GatesHaveOpened.
-						timeBeforeGatesOpen = baseTimeBeforeGatesClose;
+						// The close countdown is reset for the next train here; the open countdown
+						// is reset in GatesHaveOpened.
+						timeBeforeGatesClose = baseTimeBeforeGatesClose;
                     }
                 }
 			}
@@ -101,6 +101,32 @@ namespace Traffic
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// The first train part (engine or cart) entering the crossing signals the train; the last one
+		/// leaving ends it.
+		/// </summary>
+		void OnTriggerEnter(Collider other)
+		{
+			if (IsTrainPart(other) && trainPartsInside++ == 0)
+			{
+				ActivateTrainBehaviours();
+			}
+		}
+
+		void OnTriggerExit(Collider other)
+		{
+			if (IsTrainPart(other) && --trainPartsInside == 0)
+			{
+				trainComing = false;
+			}
+		}
+
+		private bool IsTrainPart(Collider other)
+		{
+			MoveableClass part = other.GetComponentInParent<MoveableClass>();
+			return part is TrafficTrain || part is TrafficTrainCart;
 		}
 
 		private void ActivateTrainBehaviours()

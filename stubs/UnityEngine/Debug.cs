@@ -1,0 +1,22 @@
+// Stand-in for the Unity engine (UnityEngine): Debug (logs to the console) and GUI.Label (logs its text).
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
+
+		public static void Log(object message) { Console.WriteLine(Text(message)); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogWarning(object message) { Console.WriteLine("Warning: " + Text(message)); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogError(object message) { Console.WriteLine("Error: " + Text(message)); }
+		public static void LogError(object message, Object context) { LogError(message); }
+	}
+
+	public static class GUI
+	{
+		public static void Label(Rect position, string text) { Console.WriteLine("GUI.Label: " + text); }
+	}
+}
