@@ -95,7 +95,10 @@ public static class BootScene
 		Set(customization, "drivers", new[] { driver });
 
 		var audio = Manager<AudioManager>("AudioManager");
-		audio.gameObject.AddComponent<AudioSource>();
+		Set(audio, "musicSource", audio.gameObject.AddComponent<AudioSource>());
+		Set(audio, "effectsSource", audio.gameObject.AddComponent<AudioSource>());
+		foreach (string clip in new[] { "music", "clickSound", "buySound", "checkPointSound", "levelCompleteSound", "audienceScreamSound" })
+			Set(audio, clip, AudioClip.Create(clip, 44100, 1, 44100, false));
 
 		Set(Manager<MissionManager>("MissionManager"), "allMissions", new[] {
 			DailyMission(0, "Careful driver", Mission.MissionGoal.TypeOfMissionGoal.Less_Than_This_Mistakes, 1, 100),
