@@ -1,4 +1,3 @@
-using System.Reflection;
 using Bus_UI;
 using Tests.Support;
 using UnityEngine;
@@ -13,31 +12,23 @@ namespace Tests
 
 		static void SetPaintIndex(CarCustomization car, int i) { typeof(CarCustomization).GetProperty("CurrentCarPaintIndex").SetValue(car, i); }
 
-		/// <summary>Starts (or restarts, from the same PlayerPrefs file) the example's boot scene with a second, locked car
-		/// with two paints and a second, locked driver in the garage data.</summary>
-		void Boot()
+		/// <summary>The garage data gets a second, locked car with two paints and a second, locked driver.</summary>
+		public SaveTests()
 		{
-			EngineHost.Reset();
-			typeof(EventSystem).GetField("instanceInternal", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			BootScene.Register();
-			EngineHost.RegisterScene(0, () =>
+			BootExtra = () =>
 			{
-				BootScene.Build();
 				var cm = GameObject.Find("CustomizationManager").GetComponent<CustomizationManager>();
 				var van = ScriptableObject.CreateInstance<CarCustomization>();
 				Set(van, "carPaints", new[] { Paint(true), Paint(false) });
 				Set(cm, "carData", new[] { cm.CarData[0], van });
 				Set(cm, "drivers", new[] { cm.Drivers[0], ScriptableObject.CreateInstance<DriverCustomization>() });
-			});
-			EngineHost.LoadScene(0);
-			Assert.True(EngineHost.RunUntil(() => Application.loadedLevel == Constants.MENU_SCREEN_SCENE_NUMBER, 10));
-			Assert.Empty(EngineHost.Exceptions);
+			};
 		}
 
 		[Fact]
 		public void ProgressIsSavedAndRestoredAtTheNextStart()
 		{
-			Boot();
+			StartGame();
 			var save = SaveScore.Instance;
 			var gm = GameManager.Instance;
 			var cm = CustomizationManager.Instance;
@@ -73,7 +64,7 @@ namespace Tests
 			save.SaveCustomizationData();
 			string missions = mm.GetMissionManagerSaveData(), levelData = gm.GetLevelPackSaveData(), garage = cm.GetCustomizationsSaveString();
 
-			Boot();
+			RestartProcess();
 			save = SaveScore.Instance;
 			Assert.Equal(new object[] { 2, 777, false, true, false, 2, false },
 				new object[] { save.AmountOfLogins, save.Money, save.MusicOn, save.SoundsEffectsOn, save.QualityHigh, save.ControlSettings, save.AskForRating });

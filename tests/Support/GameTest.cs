@@ -30,10 +30,14 @@ namespace Tests.Support
 			File.Delete(PrefsFile);
 		}
 
+		/// <summary>Runs after BootScene.Build inside the boot scene, for a test that gives the game more data.</summary>
+		protected Action BootExtra;
+
 		/// <summary>Starts the game as the host does: boot scene, MainManager.Start, until the menu scene is loaded.</summary>
 		protected void StartGame(Action menu = null, Action loading = null, Action game = null)
 		{
 			BootScene.Register(menu, loading, game);
+			if (BootExtra != null) EngineHost.RegisterScene(0, () => { BootScene.Build(); BootExtra(); });
 			EngineHost.LoadScene(0);
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevel == Constants.MENU_SCREEN_SCENE_NUMBER, 10));
 			Assert.Empty(EngineHost.Exceptions);
