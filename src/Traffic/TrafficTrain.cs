@@ -67,8 +67,8 @@ namespace Traffic
 					myBounds = c.bounds;
 				}
 
-				// Offsets add half of each cart length; with an engine 10 long and carts 6 long,
-				// cart 0 is 8 behind and cart 1 has 11 as its half-length sum.
+				// Each cart is placed half its length past the last one's back, then its other half is
+				// added; with an engine 10 long and carts 6 long, cart 0 is 8 behind and cart 1 is 14.
 				float forwardDistanceFromLastCart = myBounds.size.z * 0.5f;
 				for (int i = 0; i < amountOfCarts; i++)
 				{
@@ -87,6 +87,7 @@ namespace Traffic
 					forwardDistanceFromLastCart += newCart.MyBounds.size.z * 0.5f;
 
 					theNewCart.transform.position = transform.position - transform.forward * forwardDistanceFromLastCart;
+					forwardDistanceFromLastCart += newCart.MyBounds.size.z * 0.5f;
 
 					// Each cart heads for the start waypoint and then takes the engine's first line.
 					newCart.Initialize(_startWayPoint, _playerCar, _theTrafficManager);
