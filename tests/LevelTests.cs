@@ -34,6 +34,19 @@ namespace Tests
 			for (int i = 0; i < times; i++) EventSystem.Instance.Raise(e);
 		}
 
+		[Theory]
+		[InlineData(SetToActivity.Active, 500f)]
+		[InlineData(SetToActivity.Inactive, 125f)]
+		public void GameCameraFarClipFollowsTheQualitySetting(SetToActivity quality, float farClip)
+		{
+			Play(() =>
+			{
+				g.Park(0, 60f, new Vector3(0, 0, 100));
+				Raise(new SettingsEvent(quality, TypeOfSettings.HIGH_QUALITY));
+			});
+			Assert.Equal(farClip, g.PlayerCam.GetComponent<Camera>().farClipPlane);
+		}
+
 		[Fact]
 		public void TruckDrivesALevelToItsSpotsWithTimersPenaltiesRewardsAndTheDashboard()
 		{

@@ -88,6 +88,12 @@ namespace Bus_UI {
 			totalPenaltyOrBonusText.text = theText.ToString();
 
 			SetTotalGoldAmount(totalGold);
+
+			// The house ad banner is loaded once the level's results are shown.
+			if (theHouseAd != null)
+			{
+				theHouseAd.StartAds();
+			}
 		}
 
 		void SetTotalGoldAmount(int totalGold)
