@@ -32,8 +32,8 @@ public static class BootScene
 		return new GameObject(name).AddComponent<T>();
 	}
 
-	/// <summary>A level prefab with one ParkSpot part.</summary>
-	public static Level LevelPrefab(string name)
+	/// <summary>A level prefab with no parts yet; the first level of a pack comes unlocked.</summary>
+	public static Level LevelPrefab(string name, bool unlocked = false)
 	{
 		var go = new GameObject(name);
 		var level = go.AddComponent<Level>();
@@ -42,6 +42,7 @@ public static class BootScene
 		level.spawnPoint = spawn;
 		level.TheLevelParts = new System.Collections.Generic.List<LevelPart>();
 		level.MyDifficulty = ScriptableObject.CreateInstance<Difficulty>();
+		level.Unlocked = unlocked;
 		EngineHost.MakePrefab(go);
 		return level;
 	}
@@ -72,7 +73,7 @@ public static class BootScene
 		Set(pack, "nameOfPack", "City");
 		Set(pack, "colorOfPack", Color.yellow);
 		Set(pack, "pictureOfPack", new Texture2D(4, 4));
-		Set(pack, "levelsOfThisPack", new[] { LevelPrefab("Level 1"), LevelPrefab("Level 2") });
+		Set(pack, "levelsOfThisPack", new[] { LevelPrefab("Level 1", true), LevelPrefab("Level 2") });
 		Set(Manager<GameManager>("GameManager"), "allLevelPacks", new[] { pack });
 
 		var carPrefab = new GameObject("Truck");

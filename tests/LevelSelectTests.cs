@@ -54,7 +54,6 @@ namespace Tests
 			});
 			GameManager gm = GameManager.Instance;
 			LevelPack city = gm.CurrentLevelPack;
-			city.LevelsOfThisPack[0].Unlocked = true;
 			LevelPack harbour = ScriptableObject.CreateInstance<LevelPack>();
 			Set(harbour, "colorOfPack", Color.blue);
 			Set(harbour, "pictureOfPack", new Texture2D(4, 4));

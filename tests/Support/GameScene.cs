@@ -38,7 +38,6 @@ namespace Tests.Support
 			EngineHost.Build(() => { truck = Vehicle("Truck", "Truck", null, Vector3.zero); EngineHost.MakePrefab(truck.gameObject); });
 			BootScene.Set(CustomizationManager.Instance.CurrentCar, "carPrefab", truck);
 			BootScene.Set(CustomizationManager.Instance.CurrentDriver.Driver, "sitAnimations", new[] { SitClip });
-			Prefab(0).Unlocked = true;
 			for (int i = 0; i < 2; i++)
 				Set(Prefab(i).MyDifficulty, "goldPenaltyForArrivingTooLate", 10, "goldRewardForArrivingInTime", 20, "goldPenaltyForHardBreak", 5,
 					"goldPenaltyForCausingAccident", 15, "goldPenaltyForRidingThroughRedLight", 7, "goldRewardForRidingThroughGreenLight", 3);
