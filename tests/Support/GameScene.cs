@@ -4,7 +4,6 @@
 // controls, pop-up, panels and level complete panel, the player and minimap cameras, traffic), entered as the game
 // enters it: SelectLevelEvent -> GameManager.SwitchScene -> loading screen -> tap.
 using System;
-using System.Reflection;
 using Bus_UI;
 using Traffic;
 using UnityEngine;
@@ -230,14 +229,6 @@ namespace Tests.Support
 			return target;
 		}
 
-		public static T Get<T>(object target, string field)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (f != null) return (T)f.GetValue(target);
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
+		public static T Get<T>(object target, string field) { return (T)GameTest.Get(target, field); }
 	}
 }

@@ -53,7 +53,7 @@ namespace Tests.Support
 
 		protected static T Set<T>(T target, string field, object value) { return BootScene.Set(target, field, value); }
 
-		protected static object Get(object target, string field)
+		protected internal static object Get(object target, string field)
 		{
 			for (Type t = target.GetType(); t != null; t = t.BaseType)
 			{
