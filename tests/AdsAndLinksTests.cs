@@ -83,8 +83,8 @@ namespace Tests
 			server.StoreLink = link;
 			HouseAd ad = LoadedHouseAd();
 			Click(ad);
+			Assert.True(Wait(() => server.Requests.Contains(HouseAdServer.ClickAddress + "&givelink=1")));
 			Assert.Equal(opens, Wait(() => EngineHost.OpenedUrls.Count > 0, opens ? 3000 : 150));
-			Assert.Contains(HouseAdServer.ClickAddress + "&givelink=1", server.Requests);
 		}
 
 		// ---- job 22: links ----
