@@ -160,14 +160,15 @@ public class MissionManager : Singleton<MissionManager>
 			int amountOfDailyMissions = allDailyMissions.Count;
 
 			Mission missionToBecomeNew = null;
-			// The upper bound shrinks by one each try, so later tries never reach the last entries
-			// of the list. The loop stops after Count tries even if every mission is refused.
+			// A refused mission leaves the list, so each try draws among the missions not yet
+			// refused. The loop stops after Count tries even if every mission is refused.
 			for(; amountOfDailyMissions > 0 && missionToBecomeNew == null; amountOfDailyMissions-- )
 			{
 				missionToBecomeNew = allDailyMissions[ Random.Range( 0, amountOfDailyMissions ) ];
 
 				if( CheckIfMissionIsAllowed( missionToBecomeNew ) == false )
 				{
+					allDailyMissions.Remove( missionToBecomeNew );
 					missionToBecomeNew = null;
 				}
 			}
@@ -290,6 +291,9 @@ public class MissionManager : Singleton<MissionManager>
 	public void CompleteMissions()
 	{
 		ResetMissionsCompletion();
+
+		// Save
+		SaveScore.Instance.SaveMissionData();
 	}
 
 

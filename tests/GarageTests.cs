@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel.Events;
 using Xunit;
+using static Tests.MenuTests;
 using Kind = CustomizationManager.TypeOfCustomization;
 
 namespace Tests
@@ -18,6 +19,7 @@ namespace Tests
 		CarCustomization truck, racer;
 		DriverCustomization bob;
 		GaragePanel garage;
+		SwitchPopupScript popupScript;
 		AnimationClip idle;
 		readonly List<TypeOfPopup> popups = new List<TypeOfPopup>();
 
@@ -46,6 +48,7 @@ namespace Tests
 				Set(garage, f.Key, f.Value);
 			buy.onClick.AddListener(garage.TryToBuy);
 			Set(new GameObject("Panels").AddComponent<SwitchPanelScript>(), "allPanels", new Panel[] { garage });
+			popupScript = Popups(Popup<Popup>(TypeOfPopup.RATE_GAME));
 		}
 
 		static CarCustomization.CarPaintCustomization Paint(int cost, Color color, bool unlocked)
@@ -123,6 +126,7 @@ namespace Tests
 			Assert.True(facebook.gameObject.activeSelf);
 			facebook.Click();
 			Assert.True(racer.Unlocked && play.gameObject.activeSelf);
+			Assert.Equal(CustomizationManager.Instance.GetCustomizationsSaveString(), PlayerPrefs.GetString("CustomizationSaveData"));
 
 			SwitchPanel(TypeOfPanel.MAIN_MENU);
 			Assert.Equal(0, carHolder.childCount + driverHolder.childCount);
@@ -147,7 +151,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LockedCarOrPaintOnShowIsDroppedWhenTheTabChanges()
+		public void LockedCarOrPaintOnShowIsDroppedWhenTheTabChangesOrTheGarageIsLeft()
 		{
 			StartWithGarage();
 			SwitchPanel(TypeOfPanel.GARAGE);
@@ -160,6 +164,13 @@ namespace Tests
 			Assert.Same(truck, CustomizationManager.Instance.CurrentCar);
 			Assert.Equal(0, CustomizationManager.Instance.SelectedCar);
 			Assert.Equal(1, carHolder.childCount);
+
+			carTab.Click();
+			next.Click();
+			SwitchPanel(TypeOfPanel.MAIN_MENU);
+			Assert.Same(truck, CustomizationManager.Instance.CurrentCar);
+			Assert.Equal(0, CustomizationManager.Instance.SelectedCar);
+			Assert.Equal(0, carHolder.childCount + driverHolder.childCount);
 		}
 
 		[Theory]
@@ -171,6 +182,7 @@ namespace Tests
 			StartWithGarage(logins);
 			SaveScore.Instance.AskForRating = askForRating;
 			SwitchPanel(TypeOfPanel.GARAGE);
+			Assert.Equal(asked ? new[] { TypeOfPopup.RATE_GAME } : new TypeOfPopup[0], Shown(popupScript));
 			SwitchPanel(TypeOfPanel.MAIN_MENU);
 			SwitchPanel(TypeOfPanel.GARAGE);
 			Assert.Equal(asked ? 1 : 0, popups.FindAll(p => p == TypeOfPopup.RATE_GAME).Count);

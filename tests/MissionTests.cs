@@ -179,6 +179,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void DailyRollReachesAnAllowedMissionBehindARefusedOne()
+		{
+			Mission refused = BootScene.DailyMission(2, "Refused", G.None, 0, 10);
+			Set(refused, "notAvailableWhenTheseMissionsHaveNotBeenPlayed", new[] { 9 });
+			for (int day = 0; day < 20; day++)
+				Assert.Equal(1, Manager("0||", refused, BootScene.DailyMission(1, "Daily", G.None, 0, 10)).CurrentDailyMission?.MissionIndex);
+		}
+
+		[Fact]
 		public void DailyMissionIsRolledOnceADay()
 		{
 			MissionManager mm = Manager(Today + "||", BootScene.DailyMission(1, "Daily", G.None, 0, 10));

@@ -41,7 +41,7 @@ namespace Tests
 			Mission current = mm.CurrentDailyMission;
 			mm.CheckMissionsDuringGameTime(true, false, 5, 0, 0, 0, 0, 0, Mission.CheckTime.CheckAtEndOfLevel);
 			Assert.Equal(1, current.CurrentAmountOfLevelsCompleted);
-			save.SaveMissionData();
+			mm.CompleteMissions();	// as the end of a level does
 			EventSystem.Instance.Raise(new SettingsEvent(SetToActivity.Inactive, TypeOfSettings.MUSIC));
 			EventSystem.Instance.Raise(new SettingsEvent(SetToActivity.Inactive, TypeOfSettings.HIGH_QUALITY));
 			save.ControlSettings = 2;

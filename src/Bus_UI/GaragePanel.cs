@@ -69,6 +69,7 @@ namespace Bus_UI
 			if(CustomizationManager.Instance.CurrentCar != null && CustomizationManager.Instance.CurrentCar.UnlockableByLikingFacebook == true)
 			{
 				CustomizationManager.Instance.CurrentCar.Unlocked = true;
+				SaveScore.Instance.SaveCustomizationData();
 				SwitchButtons(true);
 			}
 		}
@@ -96,8 +97,12 @@ namespace Bus_UI
 			}
 			else
 			{
-				// Leaving the garage destroys the preview car and driver, so the next visit builds
-				// them again.
+				// Leaving the garage drops a locked car, driver or paint as changing tabs does, then
+				// destroys the preview car and driver, so the next visit builds them again.
+				if (theCar != null)
+				{
+					HandleChangeTypeOfCustomization(SelectedCustomization, true);
+				}
 				ResetAll();
 			}
 		}

@@ -131,9 +131,10 @@ namespace Bus_UI
 
                 if(canChangePanel)
                 {
-                    // Closes any open popup on every switch that changed something.
-                    EventSystem.Instance.Raise(new SucceededSwitchPanelEvent(type));
+                    // Closes any open popup on every switch that changed something, before the
+                    // switch is announced, so a popup a listener opens stays open.
                     EventSystem.Instance.Raise(new RequestSwitchPopUpEvent(TypeOfPopup.NONE, false));
+                    EventSystem.Instance.Raise(new SucceededSwitchPanelEvent(type));
 
                     switch(type)
                     {
