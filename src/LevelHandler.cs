@@ -1039,7 +1039,8 @@ public class LevelHandler : MonoBehaviour
     private void DestroyCurrentLevel()
     {
         // The handler stays paused during teardown so that Update does not touch destroyed
-        // objects.
+        // objects. Afterwards it keeps the game's pause, so a level restarted behind the loading
+        // screen starts on the tap.
         pause = true;
 
         if (currentLevel != null)
@@ -1061,7 +1062,7 @@ public class LevelHandler : MonoBehaviour
         if (theDriver != null)
             DestroyImmediate(theDriver.gameObject);
         ResetVariables();
-        pause = false;
+        pause = Singleton<GameManager>.Instance.Pause;
     }
 
     private void ResetVariables()

@@ -46,7 +46,8 @@ public class PlayerCamera : MonoBehaviour
 	
 	private void Update()
 	{
-		if(!followAndLookAt)
+		// The camera holds while paused, as the car and the level do.
+		if(!followAndLookAt || pause)
 		{		
 			return;
 		}
@@ -74,7 +75,7 @@ public class PlayerCamera : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		if(!followAndLookAt || ! playerRigid)
+		if(!followAndLookAt || ! playerRigid || pause)
 		{
 			return;
 		}

@@ -249,6 +249,13 @@ public class PlayerVariables : MonoBehaviour
 			TheDirectionalArrow.TurnOff();
 		}
 
+		// The icon is hidden when the vehicle is made, so the one LevelHandler shows for the
+		// driven vehicle stays shown.
+		if (minimapIconMediator != null)
+		{
+			minimapIconMediator.gameObject.SetActive(false);
+		}
+
 		// rampState is still Close here, so no clip plays.
 		CloseRamp();
 
@@ -265,14 +272,6 @@ public class PlayerVariables : MonoBehaviour
 
 		InitializeParkingSpots();
 	}
-
-    void Start()
-    {
-        if (minimapIconMediator != null)
-        {
-            minimapIconMediator.gameObject.SetActive(false);
-        }
-    }
 
 	#endregion
 

@@ -330,12 +330,19 @@ namespace Tests
 		}
 
 		[Fact]
-		public void MiniMapCameraFollowsTheDrivenVehicle()
+		public void MiniMapCameraFollowsTheDrivenVehicleAndShowsItsIcon()
 		{
-			Play();
+			Play(prefab =>
+			{
+				Transform icon = At("TruckIcon", Vector3.zero, prefab.transform);
+				icon.gameObject.AddComponent<MinimapIcon>();
+				prefab.minimapIconMediator = icon.gameObject.AddComponent<MinimapIconMediator>();
+				EngineHost.MakePrefab(prefab.gameObject);
+			});
 			g.Truck.transform.position = new Vector3(40, 3, -12);
 			EngineHost.Frame();
 			Assert.Equal(new Vector3(40, 50, -12), g.Minimap.transform.position);
+			Assert.True(g.TruckVariables.minimapIconMediator.gameObject.activeSelf);
 		}
 
 		[Theory]

@@ -189,7 +189,9 @@ namespace Tests
 
 			Drive(false, false, 30);
 			g.Next.Click();
+			EngineHost.Frames(120);	// 2 s at the tap prompt: the level restarted in place waits for the tap
 			g.Tap();
+			Assert.Equal("00:60", g.Time.text);
 			Assert.True(firstCopy == null);
 			Assert.Equal("Level 2(Clone)", g.Copy.name);
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<RCCCarControllerV2>());
@@ -214,12 +216,14 @@ namespace Tests
 			Drive(true, false, 30);
 			g.Pause.Click();
 			Assert.True(GameManager.Instance.Pause);
-			Assert.True(GameScene.Get<bool>(g.PlayerCam, "pause"));
-			Vector3 at = g.Truck.transform.position;
+			Vector3 at = g.Truck.transform.position, cam = g.PlayerCam.transform.position;
+			float fieldOfView = g.PlayerCam.GetComponent<Camera>().fieldOfView;
 			string time = g.Time.text;
 			float spawn = traffic.TimeTillNextSpawns;
 			EngineHost.Frames(60);
 			Assert.Equal(at, g.Truck.transform.position);
+			Assert.Equal(cam, g.PlayerCam.transform.position);
+			Assert.Equal(fieldOfView, g.PlayerCam.GetComponent<Camera>().fieldOfView);
 			Assert.Equal(time, g.Time.text);
 			Assert.Equal(spawn, traffic.TimeTillNextSpawns);
 
