@@ -168,6 +168,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void FreshCarKeepsOffFootpaths()
+		{
+			WayPoint w = Wp(0f, 50f);
+			Line(w, Wp(-5f, 50f)).AllowCars = false;	// a footpath, and no road
+			var cars = Traffic("carTraffic", Prefab<TrafficCar>("Car", 2f), 1, 1, 5f, new GameObject("Player").transform);
+			wpm.TrafficCarWayPointList.Add(w);
+			EngineHost.Frames(30);
+			Assert.Equal(0f, Assert.Single(cars.TrafficInGame).transform.position.x);
+		}
+
+		[Fact]
 		public void CarSlowsToAStopAtARedLightBorderAndDrivesOnAtGreen()
 		{
 			WayPoint a = Wp(0f, 30f);
@@ -357,18 +368,18 @@ namespace Tests
 			TrafficLightGroup signals = Group(signal);
 			TrafficLightHandler handler = Handler(3f, signals);
 			Transform bar = new GameObject("Bar").transform;
+			// made before the crossing, so the gate's Start reports it open before the crossing's Start runs
+			BaseParkingGate gate = Make<BaseParkingGate>("Gate", g =>
+			{
+				Set(Set(Set(g, "parkingGate", bar), "openedRotation", new Vector3(0f, 0f, 90f)), "currentlyOpened", true);
+				g.timeInSecondsToRotate = 0.5f;
+			});
 			Make<TrainStopHandler>("Crossing", c =>
 			{
 				c.transform.position = new Vector3(0f, 0f, 60f);
 				var box = c.gameObject.AddComponent<BoxCollider>();
 				box.isTrigger = true;
 				box.size = new Vector3(10f, 10f, 4f);
-				// made after the crossing, so the crossing's Start takes its delays before the gate reports open
-				BaseParkingGate gate = Make<BaseParkingGate>("Gate", g =>
-				{
-					Set(Set(Set(g, "parkingGate", bar), "openedRotation", new Vector3(0f, 0f, 90f)), "currentlyOpened", true);
-					g.timeInSecondsToRotate = 0.5f;
-				});
 				Set(Set(c, "theTrafficLightHandler", handler), "trainLights", signals);
 				Set(Set(Set(c, "allParkingGates", new[] { gate }), "timeBeforeGatesClose", 0.5f), "timeBeforeGatesOpen", 0.5f);
 			});
@@ -397,6 +408,7 @@ namespace Tests
 			Assert.All(carts, c => Assert.True(c.transform.position.z > 80f));	// left, then 1 s to open
 			Assert.Equal(90f, bar.localEulerAngles.z, 2);
 			Assert.False(lamps[0].enabled || lamps[1].enabled);
+			Assert.True(EngineHost.RunUntil(() => carts.All(c => c == null), 600));	// a cart goes at the end of its line
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

@@ -41,10 +41,12 @@ namespace Traffic
                 this.speedIncreasePerSecond = this.baseSpeedIncreasePerSecond;
             }
 
-            base.Initialize(_startWayPoint, _playerCar, _theTrafficManager);
+            // The flags must be set before base.Initialize, which picks the first line filtered by
+            // AllowCars.
             this.car = true;
             this.pedestrian = false;
             this.train = false;
+            base.Initialize(_startWayPoint, _playerCar, _theTrafficManager);
             // targetSpeed is read after base.Initialize, so it gets the speed that was restored
             // there.
             this.targetSpeed = this.movementSpeed;

@@ -133,7 +133,7 @@ namespace Traffic
 				base.TrafficUpdate();
 
 				// Starts at -1 so the count equals the index of the last finished cart; the
-				// RemoveAt loop below removes indices 0 up to that value.
+				// loop below destroys and removes indices 0 up to that value, so a finished cart goes.
 				int amountOfCarts = -1;
 				for (int i = 0; i < myTrainCarts.Count; i++)
 				{
@@ -156,6 +156,7 @@ namespace Traffic
 
 				for (int i = amountOfCarts; i >= 0; i--)
 				{
+					Destroy(myTrainCarts[i].gameObject);
 					myTrainCarts.RemoveAt(i);
 				}
 

@@ -32,8 +32,9 @@ namespace Traffic
 		private int trainPartsInside;
 
 		private BaseParkingGate eventGate;
-		// Use this for initialization
-		void Start()
+		// The base values are taken in Awake, before a gate can call GatesHaveOpened from its own
+		// Start.
+		void Awake()
 		{
 			baseTimeBeforeGatesOpen = timeBeforeGatesOpen;
 			baseTimeBeforeGatesClose = timeBeforeGatesClose;
