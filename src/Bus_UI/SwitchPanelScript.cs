@@ -2,7 +2,7 @@
  * Keeps one menu panel visible at a time by showing the requested Panel and hiding all the others.
  * Switches come from RequestSwitchPanelEvent, BackButtonEvent and the Escape key. The current and
  * previous panel are remembered, so a toggle request for the panel already shown goes back to the
- * previous one. A switch that changes something is announced, closes any popup, and runs side
+ * previous one. A switch that changes something closes any popup, is announced, and runs side
  * effects for some panels. The game-scene subclass opens the tutorial popup for players who
  * haven't finished it. The menu subclass sends those players to the tutorial variant of the main
  * menu.
