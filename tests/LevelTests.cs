@@ -189,7 +189,7 @@ namespace Tests
 
 			Drive(false, false, 30);
 			g.Next.Click();
-			EngineHost.Frames(120);	// 2 s at the tap prompt: the level restarted in place waits for the tap
+			EngineHost.Frames(120);	// 2 s behind the loading screen: the level restarted in place waits for the tap
 			g.Tap();
 			Assert.Equal("00:60", g.Time.text);
 			Assert.True(firstCopy == null);
