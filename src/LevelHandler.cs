@@ -554,7 +554,7 @@ public class LevelHandler : MonoBehaviour
 
     private void UpdateKM()
     {
-        if (theDashboardHandler != null)
+        if (theDashboardHandler != null && currentController != null)
         {
             theDashboardHandler.UpdateDashBoardKMPerHour(currentController.speed);
         }
@@ -763,7 +763,7 @@ public class LevelHandler : MonoBehaviour
                     {
                         carController = truckPlayerVariables.GetCarFromTruck();
                     }
-                    if (carController != null && currentLevelPart.carParkingSpot[currentCar] != null)
+                    if (carController != null && currentCar < currentLevelPart.carParkingSpot.Length && currentLevelPart.carParkingSpot[currentCar] != null)
                     {
                         SetNewController(carController.Controller);
                         UtilityFunctions.ChangeActiveState(currentLevelPart.truckParkingSpot.gameObject, false);
@@ -859,7 +859,7 @@ public class LevelHandler : MonoBehaviour
     /// </summary>
     public void SetCarStartPosition()
     {
-        Transform spawnPoint = currentLevel.spawnPoint;
+        Transform spawnPoint = currentLevel != null ? currentLevel.spawnPoint : null;
 
         if (spawnPoint != null)
         {

@@ -187,7 +187,8 @@ public class Mission : ScriptableObject {
 	/// The level and pack counters and CompletedState are not copied and start fresh.
 	/// </summary>
 	public Mission Clone(){
-		var newMission = new Mission(this.missionIndex);
+		var newMission = CreateInstance<Mission>();
+		newMission.missionIndex = this.missionIndex;
 		//clean slate of variables
 		newMission.NameOfMission = NameOfMission;
 		newMission.MissionDescription  = MissionDescription;
@@ -388,8 +389,8 @@ public class Mission : ScriptableObject {
 				}
 				break;
 			}
-			//something is determined up there above
-			return absoluteHooray;
+			//something is determined up there above; only a completed mission reports true
+			return CompletedState==Completion.Completed;
 		} else if(CompletedState==Completion.Completed){
 			return true;
 		}

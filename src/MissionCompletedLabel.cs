@@ -32,7 +32,7 @@ public class MissionCompletedLabel : MonoBehaviour {
 
     private void Start()
     {
-        missionCompletedContainer.position = new Vector3(missionCompletedContainer.position.x, startY, missionCompletedContainer.position.z);
+        missionCompletedContainer.localPosition = new Vector3(missionCompletedContainer.localPosition.x, startY, missionCompletedContainer.localPosition.z);
     }
 
     private void HandleMissionComplesionEvent(MissionCompletionEvent e)
@@ -41,8 +41,11 @@ public class MissionCompletedLabel : MonoBehaviour {
         if (e.TheMission.CompletedState == Mission.Completion.Completed)
         {
             missionTitle.text = "Mission Completed:\n" + e.TheMission.NameOfMission;
-            // Snaps back to the start first, so a new completion starts from the same place.
-            missionCompletedContainer.position = new Vector3(missionCompletedContainer.position.x, startY, missionCompletedContainer.position.z);
+            // Stops an earlier banner's slide and hold, then snaps back to the start, so a new
+            // completion starts from the same place and gets its full time on screen.
+            StopAllCoroutines();
+            LeanTween.cancel(missionCompletedContainer.gameObject);
+            missionCompletedContainer.localPosition = new Vector3(missionCompletedContainer.localPosition.x, startY, missionCompletedContainer.localPosition.z);
             LeanTween.move(missionCompletedContainer, new Vector3(missionCompletedContainer.localPosition.x, endY, missionCompletedContainer.localPosition.z), transitionTime);
             // Waits for the slide-in plus the hold time before sliding back out.
             StartCoroutine(goBack(transitionTime + timeToStayInScreen));

@@ -162,6 +162,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void UnloadPartWithFewerSpotsThanCarsOnTheTruckEndsWhenItsSpotsAreUsed()
+		{
+			Play(() =>
+			{
+				g.Load(0, 60f, 0, new Vector3(0, 0, 40), new Vector3(20, 0, 0), new Vector3(-20, 0, 0));
+				g.Unload(0, 60f, 30, new Vector3(100, 0, 40), new Vector3(130, 0, 40));
+			});
+			RCCCarControllerV2 truck = g.Truck, car1 = g.Copy.TheLevelParts[0].cars[0], car2 = g.Copy.TheLevelParts[0].cars[1];
+			GameScene.Move(truck, g.Spot(0, -1));
+			g.Ramp.Click();
+			EngineHost.Frames(125);
+			GameScene.Move(car1, g.TruckVariables.loadCarTrigger[0]);
+			EngineHost.Frames(95);
+			GameScene.Move(car2, g.TruckVariables.loadCarTrigger[1]);
+			EngineHost.Frames(95);
+			g.Ramp.Click();
+			EngineHost.Frames(125);
+			GameScene.Move(truck, g.Spot(1, -1));
+			g.Ramp.Click();
+			EngineHost.Frames(125);
+			GameScene.Move(car2, g.Spot(1));
+			EngineHost.Frames(95);	// the part's only spot is used: the level ends
+			Assert.True(g.Win.IsVisable());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
 		public void FinishingScoresSavesAndUnlocksAndNextPlaysTheNextLevelInPlaceThenGoesBackToLevelSelect()
 		{
 			Play(() =>

@@ -88,6 +88,9 @@ namespace Tests
 			Assert.InRange(banner.localPosition.y, 100.001f, 299.999f);
 			EngineHost.Frames(4, 0.1f);
 			Assert.Equal(100f, banner.localPosition.y);
+			WelbeVel.Events.EventSystem.Instance.Raise(new MissionCompletionEvent(m));	// another completion while it is in: its own full time
+			EngineHost.Frames(12, 0.1f);
+			Assert.Equal(100f, banner.localPosition.y);
 			EngineHost.Frames(20, 0.1f);
 			Assert.Equal(300f, banner.localPosition.y);
 			mm.CompleteMissions();
@@ -155,6 +158,19 @@ namespace Tests
 			Assert.Equal(levelsCounted, m.CurrentAmountOfLevelsCompleted);
 			Assert.Equal(expected == C.Completed ? 40 : 0, SaveScore.Instance.Money);
 			Assert.Equal(expected == C.Completed ? "3" : "", mm.GetMissionsPlayedData());
+		}
+
+		// The check reports true only for a mission it leaves completed: a Never mission fails on a full match.
+		[Theory]
+		[InlineData(11, C.Failed_Mission, false)]
+		[InlineData(10, C.Completed, true)]
+		public void CheckReportsCompletedOnlyForACompletedMission(int speed, C expected, bool reported)
+		{
+			Mission m = BootScene.DailyMission(3, "Slow", G.More_Than_This_Speed, 10, 40).Clone();
+			m.TheMissionGoalsShouldBeMatchedDuringThisDuration = Mission.Duration.Never;
+			m.CompletedState = C.Completable;
+			Assert.Equal(reported, m.IsMissionCompleted(true, false, false, 0, 0, speed, 0, 0, 0));
+			Assert.Equal(expected, m.CompletedState);
 		}
 
 		// Mission 5 is being played and mission 7 has been played; the only daily mission (1) names one of them in a rule.

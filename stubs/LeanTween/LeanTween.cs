@@ -1,7 +1,8 @@
 // Stand-in for the tweening library: move() slides a RectTransform's localPosition from where it is to a target
 // over a time, frame by frame on the engine clock (Time.deltaTime), as a coroutine on a hidden runner object
-// that is kept across scene loads and made again when it is gone.
+// that is kept across scene loads and made again when it is gone; cancel() stops the slides of an object.
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class LeanTween {
@@ -9,6 +10,7 @@ public static class LeanTween {
 	class Runner : MonoBehaviour { }
 
 	static Runner runner;
+	static readonly List<KeyValuePair<GameObject, Coroutine>> tweens = new List<KeyValuePair<GameObject, Coroutine>>();
 
 	public static void move (RectTransform rt, Vector3 to, float time) {
 		if (runner == null) {
@@ -16,8 +18,15 @@ public static class LeanTween {
 			go.name = "LeanTween";
 			Object.DontDestroyOnLoad(go);
 			runner = go.AddComponent<Runner>();
+			tweens.Clear();
 		}
-		runner.StartCoroutine(Move(rt, rt.localPosition, to, time));
+		tweens.Add(new KeyValuePair<GameObject, Coroutine>(rt.gameObject, runner.StartCoroutine(Move(rt, rt.localPosition, to, time))));
+	}
+
+	public static void cancel (GameObject go) {
+		foreach (KeyValuePair<GameObject, Coroutine> t in tweens.FindAll(t => t.Key == go))
+			runner.StopCoroutine(t.Value);
+		tweens.RemoveAll(t => t.Key == go);
 	}
 
 	static IEnumerator Move (RectTransform rt, Vector3 from, Vector3 to, float time) {

@@ -79,7 +79,14 @@ namespace UnityEngine
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		public static ScriptableObject CreateInstance(Type type)
 		{
-			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			ScriptableObject so;
+			try { so = (ScriptableObject)Activator.CreateInstance(type, true); }
+			catch (MissingMethodException)
+			{
+				// A type with no parameterless constructor is made without one; only Object's own runs.
+				so = (ScriptableObject)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+				typeof(Object).GetConstructor(Type.EmptyTypes).Invoke(so, null);
+			}
 			EngineHost.InitSerialized(so);
 			return so;
 		}
