@@ -183,7 +183,7 @@ namespace Tests
 		{
 			WayPoint a = Wp(0f, 30f);
 			Line(a, Wp(0f, 200f));
-			var cars = Traffic("carTraffic", Prefab<TrafficCar>("Car", 10f), 1, 1);
+			var cars = Traffic("carTraffic", Prefab<TrafficCar>("Car", 20f), 1, 1);
 			wpm.TrafficCarWayPointList.Add(a);
 			RoadTrafficLight light = RoadLight(0f, 60f);
 			TrafficLightGroup group = Group(light);
@@ -194,7 +194,7 @@ namespace Tests
 
 			float z = 0f;
 			Assert.True(EngineHost.RunUntil(() => { bool still = car.position.z == z; z = car.position.z; return still; }, 600));
-			Assert.InRange(z, 61.5f, 62.5f);	// entered at 57, braked down to the border
+			Assert.InRange(z, 61.5f, 62.5f);	// entered at 57 at 20 a second, braked (40 per second) down to the border
 			EngineHost.Frames(60);
 			Assert.Equal(z, car.position.z);
 			lights.ForceLightsPassable(group);
@@ -396,6 +396,8 @@ namespace Tests
 			Assert.Equal(new[] { 22f, 16f }, carts.Select(c => c.transform.position.z));	// in a row behind the engine (10 long)
 			Assert.All(carts, c => Assert.False(c.GetComponent<MeshRenderer>().enabled || c.GetComponent<Collider>().enabled));
 			Assert.Equal(90f, bar.localEulerAngles.z, 2);
+			EngineHost.Frames(126);	// 2 s delay, then on its way: no cart has reached its line yet
+			Assert.All(carts, c => Assert.False(c.GetComponent<MeshRenderer>().enabled || c.GetComponent<Collider>().enabled));
 
 			Assert.True(EngineHost.RunUntil(() => !signal.Passable, 600));	// a cart entered the crossing
 			Assert.All(carts, c => Assert.Equal(0f, c.transform.position.x));
@@ -409,6 +411,9 @@ namespace Tests
 			Assert.Equal(90f, bar.localEulerAngles.z, 2);
 			Assert.False(lamps[0].enabled || lamps[1].enabled);
 			Assert.True(EngineHost.RunUntil(() => carts.All(c => c == null), 600));	// a cart goes at the end of its line
+			Assert.True(EngineHost.RunUntil(() => !signal.Passable, 900));	// the next train: the gates wait their 0.5 s again
+			EngineHost.Frames(15);
+			Assert.Equal(90f, bar.localEulerAngles.z, 2);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

@@ -85,6 +85,8 @@ namespace Traffic
             {
                 case Behaviour.NoBehaviour:
                     thisAnimation.Stop();
+                    // No default clip is left, so the update's Play() keeps it stopped.
+                    thisAnimation.clip = null;
                     break;
 
                 case Behaviour.Idle:

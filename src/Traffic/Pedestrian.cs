@@ -81,6 +81,8 @@ namespace Traffic
             switch (currentBehaviour) {
                 case Behaviour.NoBehaviour: {
                         thisAnimation.Stop();
+                        // No default clip is left, so the update's Play() keeps it stopped.
+                        thisAnimation.clip = null;
                         break;
                     }
                 case Behaviour.Idle: {

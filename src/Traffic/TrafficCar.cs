@@ -114,10 +114,10 @@ namespace Traffic
                     this.targetSpeed = 0;
                     if (this.currentStoppingForTrafficLight.Border != null)
                     {
-                        // The deceleration is set so the car stops roughly at the border. speed /
-                        // ((speed * 0.5) / d) comes to 2d. For example, a border 10 units away
-                        // gives a rate of 20 per second.
-                        this.speedIncreasePerSecond = this.movementSpeed / ((this.movementSpeed * 0.5f) / Vector3.Distance(myTransform.position, this.currentStoppingForTrafficLight.Border.position));
+                        // The deceleration is set so the car stops at the border: at half its speed
+                        // on average it needs d / (speed * 0.5) seconds, so the rate is speed^2 / 2d.
+                        // For example, speed 10 with a border 10 units away gives 5 per second.
+                        this.speedIncreasePerSecond = this.movementSpeed / (Vector3.Distance(myTransform.position, this.currentStoppingForTrafficLight.Border.position) / (this.movementSpeed * 0.5f));
                     }
                 }
             }

@@ -22,6 +22,7 @@ namespace Traffic
 
 		[SerializeField]
 		private float delayTimer = 2f;
+		private float baseDelayTimer;
 
 		public class ImportantParts
 		{
@@ -39,6 +40,17 @@ namespace Traffic
 
 		public override void Initialize(WayPoint _startWayPoint, Transform _playerCar, TrafficManager _theTrafficManager)
 		{
+			// The delay is stored on the first Initialize and restored on later ones; this check
+			// has to come before base.Initialize, which clears firstInitialize.
+			if (firstInitialize)
+			{
+				baseDelayTimer = delayTimer;
+			}
+			else
+			{
+				delayTimer = baseDelayTimer;
+			}
+
 			// Set before base.Initialize, so the first line is already chosen as a train line.
 			car = false;
 			train = true;
@@ -126,9 +138,8 @@ namespace Traffic
 				delayTimer -= Time.deltaTime;
 			}
 
-			// A timer of exactly 0 does not start movement; the decrement only runs while it is
-			// above 0.
-			if (delayTimer < 0f)
+			// The decrement only runs while the timer is above 0; a timer of 0 starts movement.
+			if (delayTimer <= 0f)
 			{
 				base.TrafficUpdate();
 
