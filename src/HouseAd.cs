@@ -20,7 +20,8 @@ public class HouseAd : OverrideButton
 		{
 			if (!shownAd)
 			{
-				shownAd = true;
+				// Marked as shown only when the load starts, so a call while inactive can be repeated.
+				shownAd = gameObject.activeSelf;
 				if (gameObject.activeSelf)
 					StartCoroutine (loadbanner ());
 			}

@@ -321,6 +321,11 @@ namespace Tests
 			minimap.ZoomInButton.Click();
 			Assert.Equal(200f, cam.orthographicSize);
 			Assert.Equal(20f, icon.localScale.z, 3);
+			minimap.GetComponent<Minimap>().ResetZoom();
+			Assert.Equal(250f, cam.orthographicSize);
+			Assert.Equal(25f, icon.localScale.x, 3);
+			Assert.Equal(250f, PlayerPrefs.GetFloat("CurrentZoomSave"));
+			minimap.ZoomInButton.Click();
 
 			EngineHost.Reset();
 			MinimapScene(true, out cam, out icon);

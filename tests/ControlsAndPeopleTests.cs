@@ -161,6 +161,7 @@ namespace Tests
 			RandomEnable kept = null, dropped = null;
 			RotatingScript spin = null;
 			BlinkingButton blink = null;
+			Image lamp = null;
 			DirectionalArrow arrow = null;
 			EngineHost.RegisterScene(Constants.GAME_LEVEL_1_SCENE_NUMBER, () =>
 			{
@@ -168,6 +169,9 @@ namespace Tests
 				dropped = Set(new GameObject("Dropped").AddComponent<RandomEnable>(), "chanceOnEnable", 0f);
 				spin = new GameObject("Spin").AddComponent<RotatingScript>();
 				blink = Blinker("Blink");
+				var colorBlink = new GameObject("ColorBlink");
+				lamp = colorBlink.AddComponent<Image>();
+				Set(Set(Set(colorBlink.AddComponent<BlinkingColorButton>(), "buttonImages", new[] { lamp }), "colorOn", Color.green), "colorOff", Color.red);
 				arrow = new GameObject("Arrow").AddComponent<DirectionalArrow>();
 				arrow.gameObject.AddComponent<MeshRenderer>();
 			});
@@ -189,6 +193,10 @@ namespace Tests
 			Assert.Equal(0f, Vector3.Distance(arrow.transform.forward, Vector3.right), 3);
 			arrow.Target = null;
 			Assert.False(arrow.enabled || arrow.GetComponent<Renderer>().enabled);
+			Assert.Equal(Color.red, lamp.color);	// on at 0.5 s, off at 1 s; a click stops it
+			lamp.GetComponent<Button>().Click();
+			EngineHost.Frames(40);
+			Assert.Equal(Color.red, lamp.color);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 

@@ -218,7 +218,7 @@ namespace Tests
 			g.Next.Click();
 			EngineHost.Frames(120);	// 2 s behind the loading screen: the level restarted in place waits for the tap
 			g.Tap();
-			Assert.Equal("00:60", g.Time.text);
+			Assert.Equal("01:00", g.Time.text);
 			Assert.True(firstCopy == null);
 			Assert.Equal("Level 2(Clone)", g.Copy.name);
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<RCCCarControllerV2>());

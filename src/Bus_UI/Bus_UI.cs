@@ -8,7 +8,7 @@ namespace Bus_UI
     {
         private UnityEngine.UI.Button theButton;
 
-        void OnEnable()
+        protected virtual void OnEnable()
         {
             if (theButton == null)
             {
@@ -17,7 +17,7 @@ namespace Bus_UI
             theButton.onClick.AddListener(ButtonClick);
         }
 
-        void OnDisable()
+        protected virtual void OnDisable()
         {
             if (theButton == null)
             {
@@ -52,8 +52,9 @@ namespace Bus_UI
         private bool initialized = false;
         private bool blinking;
 
-        void OnEnable()
+        protected override void OnEnable()
         {
+            base.OnEnable();
             if (!initialized)
             {
                 Initialize();
@@ -61,8 +62,9 @@ namespace Bus_UI
             TurnBlinkingOn();
         }
 
-        void OnDisable()
+        protected override void OnDisable()
         {
+            base.OnDisable();
             TurnBlinkingOff();
         }
 

@@ -86,9 +86,9 @@ namespace Bus_UI
                 {
                     timeRemainingCounter.color = inTimeColor;
                 }
+                // Rounded to whole seconds first, so 59.6 s shows as "01:00", not "00:60".
+                timeRemaining = Mathf.Round(timeRemaining);
                 float minutes = Mathf.Floor(timeRemaining / 60);
-                // Seconds keep their fraction, and the "00" format rounds it, so 59.6 s shows as
-                // "60".
                 float seconds = timeRemaining - 60 * minutes;
                 builder.Append(minutes.ToString("00"));
                 builder.Append(":");

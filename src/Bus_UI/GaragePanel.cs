@@ -70,7 +70,9 @@ namespace Bus_UI
 			{
 				CustomizationManager.Instance.CurrentCar.Unlocked = true;
 				SaveScore.Instance.SaveCustomizationData();
-				SwitchButtons(true);
+				// The buttons show the car only on the car tab; a locked driver or paint keeps its own.
+				if (SelectedCustomization == CustomizationManager.TypeOfCustomization.Car)
+					SwitchButtons(true);
 			}
 		}
 

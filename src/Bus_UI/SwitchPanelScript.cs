@@ -70,9 +70,10 @@ namespace Bus_UI
             }
 
             SwitchPanel(this.startingPanel);
-            // This is set even when SwitchPanel changed nothing. In the menu subclass it also
-            // replaces a rerouted MAIN_MENU_TUTORIAL with MAIN_MENU.
-            this.currentPanel = this.startingPanel;
+            // This is set only when SwitchPanel changed nothing, so a panel the menu subclass
+            // rerouted to (MAIN_MENU_TUTORIAL) stays the current one.
+            if(this.currentPanel == this.previousPanel)
+                this.currentPanel = this.startingPanel;
         }
 
         #endregion MonoBehaviour

@@ -76,6 +76,7 @@ namespace WelbeVel.Minimap.Impl {
 
     public void ResetZoom() {
       currentZoom = normalZoom;
+      Resize();
     }
 
     public void SetZoom(float min, float max, float normalZoom) {
