@@ -153,10 +153,10 @@ public class Mission : ScriptableObject {
 			Specific_Driver
 		}
 		public MissionReward Clone(){
-			var newGoal = new MissionReward();
-			newGoal.MyTypeOfReward = MyTypeOfReward;
-			newGoal.AmountOrIndex = AmountOrIndex;
-			return newGoal;
+			var newReward = new MissionReward();
+			newReward.MyTypeOfReward = MyTypeOfReward;
+			newReward.AmountOrIndex = AmountOrIndex;
+			return newReward;
 		}
 		public TypeOfReward MyTypeOfReward;
 		public int AmountOrIndex;
@@ -164,9 +164,9 @@ public class Mission : ScriptableObject {
 
 	public int MissionRewardInGold(){
 		int amount = 0;
-		foreach( MissionReward amreward in AllMissionRewardsOfThisMission ){
-			if(amreward.MyTypeOfReward == MissionReward.TypeOfReward.Gold ){
-				amount += amreward.AmountOrIndex;
+		foreach( MissionReward reward in AllMissionRewardsOfThisMission ){
+			if(reward.MyTypeOfReward == MissionReward.TypeOfReward.Gold ){
+				amount += reward.AmountOrIndex;
 			}
 		}
 		return amount;
@@ -199,14 +199,12 @@ public class Mission : ScriptableObject {
 		int amountOfGoals = this.AllMissionGoalsOfThisMission.Length;
 		newMission.AllMissionGoalsOfThisMission = new MissionGoal[amountOfGoals];
 		for(var g=0; g<amountOfGoals;g++){
-			var newOne = this.AllMissionGoalsOfThisMission[g].Clone();
-			newMission.AllMissionGoalsOfThisMission[g] = newOne;
+			newMission.AllMissionGoalsOfThisMission[g] = this.AllMissionGoalsOfThisMission[g].Clone();
 		}
 		int amountOfRewards = this.AllMissionRewardsOfThisMission.Length;
 		newMission.AllMissionRewardsOfThisMission = new MissionReward[amountOfRewards];
 		for(var r=0; r<amountOfRewards;r++){
-			var rewards = this.AllMissionRewardsOfThisMission[r].Clone();
-			newMission.AllMissionRewardsOfThisMission[r] = rewards;
+			newMission.AllMissionRewardsOfThisMission[r] = this.AllMissionRewardsOfThisMission[r].Clone();
 		}
 		newMission.CheckThisMissionAtThisTime = this.CheckThisMissionAtThisTime;
 		newMission.TheMissionGoalsShouldBeMatchedDuringThisDuration = this.TheMissionGoalsShouldBeMatchedDuringThisDuration;
@@ -223,37 +221,37 @@ public class Mission : ScriptableObject {
 	/// state.
 	/// </summary>
 	public string GetSaveString(){
-		var stringy = new StringBuilder();
-		stringy.Append( this.CurrentAmountOfLevelsCompleted.ToString());
-		stringy.Append("_");
-		stringy.Append( this.CurrentAmountOfLevelPacksCompleted.ToString());
-		return stringy.ToString();
+		var builder = new StringBuilder();
+		builder.Append( this.CurrentAmountOfLevelsCompleted.ToString());
+		builder.Append("_");
+		builder.Append( this.CurrentAmountOfLevelPacksCompleted.ToString());
+		return builder.ToString();
 	}
 	private string GetMissionGoalSaveData(){
-		var stringy = new StringBuilder();
+		var builder = new StringBuilder();
 		for(var i=0;i<this.AllMissionGoalsOfThisMission.Length;i++){
 			if(i>0){
-				stringy.Append(";");
+				builder.Append(";");
 			}
 			var goal = this.AllMissionGoalsOfThisMission[i];
-			stringy.Append( ((int)goal.MyTypeOfMission).ToString());
-			stringy.Append("/");
-			stringy.Append( goal.MissionBorder.ToString());
+			builder.Append( ((int)goal.MyTypeOfMission).ToString());
+			builder.Append("/");
+			builder.Append( goal.MissionBorder.ToString());
 		}
-		return stringy.ToString();
+		return builder.ToString();
 	}
 	private string GetMissionRewardSaveData(){
-		var stringy = new StringBuilder();
+		var builder = new StringBuilder();
 		for(var i=0;i<this.AllMissionRewardsOfThisMission.Length;i++){
 			if(i>0){
-				stringy.Append(";");
+				builder.Append(";");
 			}
 			var reward = this.AllMissionRewardsOfThisMission[i];
-			stringy.Append( ((int)reward.MyTypeOfReward).ToString());
-			stringy.Append("/");
-			stringy.Append( reward.AmountOrIndex.ToString());
+			builder.Append( ((int)reward.MyTypeOfReward).ToString());
+			builder.Append("/");
+			builder.Append( reward.AmountOrIndex.ToString());
 		}
-		return stringy.ToString();
+		return builder.ToString();
 	}
 	/// <summary>
 	/// Any string not splitting into exactly two parts is logged and leaves both counters
@@ -327,7 +325,7 @@ public class Mission : ScriptableObject {
 	//break out call
 	public bool IsMissionCompleted(bool lastCheck, bool justFinishedLevel, bool justFinishedLevelPack, int amountOfMistakes, int amountOfPassengers, int amountOfSpeed, int amountOfTimeForLevel, int amountOfTimeForLevelPart, int amountOfHappiness){
 		if(CompletedState==Completion.Completable){
-			bool absoluteHooray = true;
+			bool allGoalsMatched = true;
 			//level was just finished so the levels completed go up by one
 			if(justFinishedLevel){
 				currentAmountOfLevelsCompleted++;
@@ -339,7 +337,7 @@ public class Mission : ScriptableObject {
 			foreach(MissionGoal goal in AllMissionGoalsOfThisMission){
 				//check if the goal is met
 				if(!goal.IsMatched( CurrentAmountOfLevelsCompleted, CurrentAmountOfLevelPacksCompleted, amountOfMistakes, amountOfPassengers, amountOfSpeed, amountOfTimeForLevel, amountOfTimeForLevelPart, amountOfHappiness)){
-					absoluteHooray = false;
+					allGoalsMatched = false;
 					//break the current loop here because we are looking for AT LEAST if any is not met than the whole mission is not met
 					break;
 				}
@@ -350,7 +348,7 @@ public class Mission : ScriptableObject {
 			switch(TheMissionGoalsShouldBeMatchedDuringThisDuration){
 			case Duration.Always:
 				//all goals should always match
-				if(!absoluteHooray){
+				if(!allGoalsMatched){
 					//some time along the way one went wrong so we can directly set it to failed
 					CompletedState = Completion.Failed_Mission;
 					EventSystem.Instance.Raise(new MissionCompletionEvent(this));
@@ -366,7 +364,7 @@ public class Mission : ScriptableObject {
 				break;
 			case Duration.Once:
 				//all goals should match once -> after that it shouldnt be able to be checked
-				if(absoluteHooray){//it means that all goals are met
+				if(allGoalsMatched){//it means that all goals are met
 					//they have been met so it should be unable to be checked from nowon
 					CompletedState = Completion.Completed;
 					EventSystem.Instance.Raise(new MissionCompletionEvent(this));
@@ -375,7 +373,7 @@ public class Mission : ScriptableObject {
 				break;
 			case Duration.Never:
 				//all goals should never be met, if the are met the level is failed
-				if(absoluteHooray){//all are met so no bueno
+				if(allGoalsMatched){//all are met so no bueno
 					//failed because it shouldnt have happened
 					CompletedState = Completion.Failed_Mission;
 					EventSystem.Instance.Raise(new MissionCompletionEvent(this));

@@ -22,12 +22,12 @@ public class MissionCompletedLabel : MonoBehaviour {
 
     private void OnEnable()
     {
-        EventSystem.Instance.AddListener <MissionCompletionEvent>(HandleMissionComplesionEvent);
+        EventSystem.Instance.AddListener <MissionCompletionEvent>(HandleMissionCompletionEvent);
     }
 
     private void OnDisable()
     {
-        EventSystem.Instance.RemoveListener<MissionCompletionEvent>(HandleMissionComplesionEvent);
+        EventSystem.Instance.RemoveListener<MissionCompletionEvent>(HandleMissionCompletionEvent);
     }
 
     private void Start()
@@ -35,7 +35,7 @@ public class MissionCompletedLabel : MonoBehaviour {
         missionCompletedContainer.localPosition = new Vector3(missionCompletedContainer.localPosition.x, startY, missionCompletedContainer.localPosition.z);
     }
 
-    private void HandleMissionComplesionEvent(MissionCompletionEvent e)
+    private void HandleMissionCompletionEvent(MissionCompletionEvent e)
     {
         // Events for missions not in the Completed state show nothing.
         if (e.TheMission.CompletedState == Mission.Completion.Completed)

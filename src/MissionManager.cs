@@ -23,8 +23,8 @@ public class MissionManager : Singleton<MissionManager>
 
 	private List<Mission>	currentMissions										= new List<Mission>();      /* The missions the player currently has to complete	*/
 
-	                                                                            /* All currentMissions are divided into allMissionsOfType. Categorized by TypeOfMission	*/
-	private Dictionary<Mission.CheckTime, List<Mission>>	missionsSeperatedInCheckTime	= new Dictionary<Mission.CheckTime, List<Mission>>();
+	                                                                            /* All currentMissions divided by the CheckTime at which they are checked	*/
+	private Dictionary<Mission.CheckTime, List<Mission>>	missionsSeparatedInCheckTime	= new Dictionary<Mission.CheckTime, List<Mission>>();
 
 
 	private Mission							currentDailyMission	= null;	                      /* The current one to complete a day	*/
@@ -76,7 +76,7 @@ public class MissionManager : Singleton<MissionManager>
 	{
 		// The buckets are built from currentMissions as it stands here. A daily mission added by
 		// the next call rebuilds them, so it is checked like the others.
-		ResetCurrentMissionsInMissionsSeperated();
+		ResetCurrentMissionsInMissionsSeparated();
 		CheckForDailyMissions();
 		ResetMissionsCompletion();
 	}
@@ -87,7 +87,7 @@ public class MissionManager : Singleton<MissionManager>
 	/// </summary>
 	void OnEnable()
 	{
-		WelbeVel.Events.EventSystem.Instance.AddListener<MissionCompletionEvent>(HandleMissionComplesionEvent);
+		WelbeVel.Events.EventSystem.Instance.AddListener<MissionCompletionEvent>(HandleMissionCompletionEvent);
 	}
 
 
@@ -96,7 +96,7 @@ public class MissionManager : Singleton<MissionManager>
 	/// </summary>
 	void OnDisable()
 	{
-		WelbeVel.Events.EventSystem.Instance.RemoveListener<MissionCompletionEvent>(HandleMissionComplesionEvent);
+		WelbeVel.Events.EventSystem.Instance.RemoveListener<MissionCompletionEvent>(HandleMissionCompletionEvent);
 	}
 
 
@@ -110,22 +110,22 @@ public class MissionManager : Singleton<MissionManager>
 
 
 	/// <summary>
-	/// For when a level has been completed we divide our currentMissions into the different missionTypes.
+	/// For when a level has been completed we divide our currentMissions by their CheckTime.
 	/// </summary>
-	private void ResetCurrentMissionsInMissionsSeperated()
+	private void ResetCurrentMissionsInMissionsSeparated()
 	{
-		missionsSeperatedInCheckTime.Clear ();
+		missionsSeparatedInCheckTime.Clear ();
 
 		// One list is made for every CheckTime value, even an unused one.
 		// CheckMissionsDuringGameTime can then index any bucket without a missing-key exception.
 		foreach( Mission.CheckTime type in System.Enum.GetValues( typeof( Mission.CheckTime) ) )
 		{
-			missionsSeperatedInCheckTime.Add( type, new List<Mission>() );
+			missionsSeparatedInCheckTime.Add( type, new List<Mission>() );
 		}
 
 		foreach( Mission mission in currentMissions )
 		{
-			missionsSeperatedInCheckTime[ mission.CheckThisMissionAtThisTime ].Add( mission );
+			missionsSeparatedInCheckTime[ mission.CheckThisMissionAtThisTime ].Add( mission );
 		}
 	}
 
@@ -138,14 +138,13 @@ public class MissionManager : Singleton<MissionManager>
 		// Example: 3 days and 5 hours after startTime gives 277200 seconds. Dividing by 86400
 		// gives day 3.
 		int secondsSinceStartTime			= (int) ( System.DateTime.Now - startTime ).TotalSeconds;
-		// Despite the name, this is a whole-day count, not seconds.
-		int amountOfSecondsSinceStartTime	= secondsSinceStartTime / secondsTillNewDailyMissionAppears;
+		int daysSinceStartTime				= secondsSinceStartTime / secondsTillNewDailyMissionAppears;
 
 		// Only one roll per day. The day is marked as used before the pick, so a day with no
 		// allowed mission is skipped, not retried.
-		if( amountOfSecondsSinceStartTime > lastMomentDailyMissionsWereShown )
+		if( daysSinceStartTime > lastMomentDailyMissionsWereShown )
 		{
-			lastMomentDailyMissionsWereShown = amountOfSecondsSinceStartTime;
+			lastMomentDailyMissionsWereShown = daysSinceStartTime;
 
 			// Collect all daily missions.
 			List<Mission> allDailyMissions = new List<Mission>();
@@ -182,7 +181,7 @@ public class MissionManager : Singleton<MissionManager>
 				missionToBecomeNew.CompletedState	= Mission.Completion.Completable;
 				currentMissions.Add( missionToBecomeNew );
 				currentDailyMission					= missionToBecomeNew;
-				ResetCurrentMissionsInMissionsSeperated();
+				ResetCurrentMissionsInMissionsSeparated();
 
 				// Save
 				SaveScore.Instance.SaveMissionData();
@@ -250,7 +249,7 @@ public class MissionManager : Singleton<MissionManager>
 		{
 		case Mission.CheckTime.CheckDuringGameUpdate:
 			// Calls with false: the check happens while driving, before the level ends.
-			foreach( Mission missionToCheck in missionsSeperatedInCheckTime[ checkTime ] )
+			foreach( Mission missionToCheck in missionsSeparatedInCheckTime[ checkTime ] )
 			{
 				missionToCheck.IsMissionCompleted( false, justFinishedLevel, justFinishedLevelPack, amountOfMistakes, amountOfPassengers, amountOfSpeed, amountOfTimeForLevel, amountOfTimeForLevelPart, amountOfHappiness );
 			}
@@ -258,14 +257,14 @@ public class MissionManager : Singleton<MissionManager>
 			break;
 
 		case Mission.CheckTime.CheckAtEndOfLevel:
-			foreach( Mission missionToCheck in missionsSeperatedInCheckTime[ checkTime ] )
+			foreach( Mission missionToCheck in missionsSeparatedInCheckTime[ checkTime ] )
 			{
 				missionToCheck.IsMissionCompleted( true, justFinishedLevel, justFinishedLevelPack, amountOfMistakes, amountOfPassengers, amountOfSpeed, amountOfTimeForLevel, amountOfTimeForLevelPart, amountOfHappiness );
 			}
 
 			// At level end the during-game missions are checked again with true, so they get a
 			// final check with the end-of-level values.
-			foreach( Mission missionToCheck in missionsSeperatedInCheckTime[ Mission.CheckTime.CheckDuringGameUpdate ] )
+			foreach( Mission missionToCheck in missionsSeparatedInCheckTime[ Mission.CheckTime.CheckDuringGameUpdate ] )
 			{
 				missionToCheck.IsMissionCompleted( true, justFinishedLevel, justFinishedLevelPack, amountOfMistakes, amountOfPassengers, amountOfSpeed, amountOfTimeForLevel, amountOfTimeForLevelPart, amountOfHappiness );
 			}
@@ -275,7 +274,7 @@ public class MissionManager : Singleton<MissionManager>
 		case Mission.CheckTime.CheckAtStartOfGame:
 		case Mission.CheckTime.CheckAtEndOfLevelPart:
 		case Mission.CheckTime.CheckAtEndOfLevelPack:
-			foreach( Mission missionToCheck in missionsSeperatedInCheckTime[ checkTime ] )
+			foreach( Mission missionToCheck in missionsSeparatedInCheckTime[ checkTime ] )
 			{
 				missionToCheck.IsMissionCompleted( true, justFinishedLevel, justFinishedLevelPack, amountOfMistakes, amountOfPassengers, amountOfSpeed, amountOfTimeForLevel, amountOfTimeForLevelPart, amountOfHappiness );
 			}
@@ -300,7 +299,7 @@ public class MissionManager : Singleton<MissionManager>
 	/// <summary>
 	/// Handle mission when completed.
 	/// </summary>
-	private void HandleMissionComplesionEvent( MissionCompletionEvent e )
+	private void HandleMissionCompletionEvent( MissionCompletionEvent e )
 	{
 		// Only a mission reporting Completed is paid. Other states raised through this event are
 		// ignored.
@@ -427,7 +426,7 @@ public class MissionManager : Singleton<MissionManager>
 			// check.
 			int.TryParse( mainSplit[ 0 ], out lastMomentDailyMissionsWereShown );
 			SetMissionsSaveData( mainSplit[ 1 ] );
-			SetMissionsUnlocked( mainSplit[ 2 ] );
+			SetMissionsPlayedData( mainSplit[ 2 ] );
 		}
 		else
 		{
@@ -490,7 +489,7 @@ public class MissionManager : Singleton<MissionManager>
 	/// <summary>
 	/// Appends without clearing. Empty or non-numeric entries such as "" are skipped by TryParse.
 	/// </summary>
-	private void SetMissionsUnlocked( string saveString )
+	private void SetMissionsPlayedData( string saveString )
 	{
 		// mit > teilen
 		string[] mainSplit = saveString.Split( '>' );

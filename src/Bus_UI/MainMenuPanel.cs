@@ -38,12 +38,12 @@ namespace Bus_UI {
 
 		new void OnEnable()
 		{
-			EventSystem.Instance.AddListener<MissionCompletionEvent>(HandleMissionComplesionEvent);
+			EventSystem.Instance.AddListener<MissionCompletionEvent>(HandleMissionCompletionEvent);
 		}
 
 		new void OnDisable()
 		{
-			EventSystem.Instance.RemoveListener<MissionCompletionEvent>(HandleMissionComplesionEvent);
+			EventSystem.Instance.RemoveListener<MissionCompletionEvent>(HandleMissionCompletionEvent);
 		}
 
 		public override bool Show()
@@ -73,7 +73,7 @@ namespace Bus_UI {
 			return base.Show();
 		}
 
-		void HandleMissionComplesionEvent(MissionCompletionEvent e)
+		void HandleMissionCompletionEvent(MissionCompletionEvent e)
 		{
 			// Only the completion of the current daily mission refreshes the card; other missions
 			// and other completion states are ignored.
