@@ -356,9 +356,9 @@ public class GameManager : Singleton<GameManager> {
 		//want to do this by array index ( debug purposes )
 		if(index>=0 && index<allLevelPacks.Length){
 			//as received
-			var level = allLevelPacks[index];
-			//set this level to the new level pack
-			SetLevelPack(level,index);
+			var pack = allLevelPacks[index];
+			//select this level pack
+			SetLevelPack(pack,index);
 		} else {
 			//index out of bounds, so clear the current level pack
 			SetLevelPack((LevelPack)null , -5);

@@ -35,9 +35,9 @@ public class LevelHandler : MonoBehaviour
     private LevelPart currentLevelPart;
 
     /// <summary>
-    /// The current intial level part the player is traveling for.
+    /// The index of the current level part the player is traveling for.
     /// </summary>
-    private int currentLevelNum;
+    private int currentLevelPartIndex;
 
     /// <summary>
     /// The total amount of time the player has to complete this level. This should be the sum of all cars in this level.
@@ -150,7 +150,7 @@ public class LevelHandler : MonoBehaviour
     /// </summary>
     private MiniMapCamera miniMapCam;
 
-    private CarInfo carController;
+    private CarInfo carFromTruck;
     private PlayerVariables currentPlayerVariables;
     private RCCCarControllerV2 truckCarController;
     private PlayerVariables truckPlayerVariables;
@@ -182,9 +182,9 @@ public class LevelHandler : MonoBehaviour
         // Every listener added here has a matching removal in OnDisable, so keep both lists in
         // step when adding handlers.
         EventSystem.Instance.AddListener<EnteredParkingSpotEvent>(EnteredParkingSpot);
-        EventSystem.Instance.AddListener<Bus_UI.SelectCameraEvent>(setCameraPositionEvent);
+        EventSystem.Instance.AddListener<Bus_UI.SelectCameraEvent>(HandleSelectCameraEvent);
         EventSystem.Instance.AddListener<Bus_UI.SucceededSwitchPanelEvent>(OnOpenCloseRampSwitch);
-        EventSystem.Instance.AddListener<ThroughRedLightEvent>(HandleThroughLightEvent);
+        EventSystem.Instance.AddListener<ThroughRedLightEvent>(HandleThroughRedLight);
         EventSystem.Instance.AddListener<ThroughGreenLightEvent>(HandleThroughGreenLight);
         EventSystem.Instance.AddListener<RestartEvent>(HandleRestartEvent);
         EventSystem.Instance.AddListener<Bus_UI.PauseEvent>(HandlePauseEvent);
@@ -194,9 +194,9 @@ public class LevelHandler : MonoBehaviour
     private void OnDisable()
     {
         EventSystem.Instance.RemoveListener<EnteredParkingSpotEvent>(EnteredParkingSpot);
-        EventSystem.Instance.RemoveListener<Bus_UI.SelectCameraEvent>(setCameraPositionEvent);
+        EventSystem.Instance.RemoveListener<Bus_UI.SelectCameraEvent>(HandleSelectCameraEvent);
         EventSystem.Instance.RemoveListener<Bus_UI.SucceededSwitchPanelEvent>(OnOpenCloseRampSwitch);
-        EventSystem.Instance.RemoveListener<ThroughRedLightEvent>(HandleThroughLightEvent);
+        EventSystem.Instance.RemoveListener<ThroughRedLightEvent>(HandleThroughRedLight);
         EventSystem.Instance.RemoveListener<ThroughGreenLightEvent>(HandleThroughGreenLight);
         EventSystem.Instance.RemoveListener<RestartEvent>(HandleRestartEvent);
         EventSystem.Instance.RemoveListener<Bus_UI.PauseEvent>(HandlePauseEvent);
@@ -352,13 +352,13 @@ public class LevelHandler : MonoBehaviour
         // Without a selected car, the level is not built at all and the method returns early.
         if (Singleton<CustomizationManager>.Instance.CurrentCar != null)
         {
-            GameObject currentCar = Singleton<CustomizationManager>.Instance.CurrentCar.QuickInstantiateCar();
-            truckCarController = currentCar.GetComponent<RCCCarControllerV2>();
-            truckPlayerVariables = currentCar.GetComponent<PlayerVariables>();
+            GameObject truck = Singleton<CustomizationManager>.Instance.CurrentCar.QuickInstantiateCar();
+            truckCarController = truck.GetComponent<RCCCarControllerV2>();
+            truckPlayerVariables = truck.GetComponent<PlayerVariables>();
             SetNewController(truckCarController);
             if (theTrafficManager != null)
             {
-                theTrafficManager.PlayerCar = currentCar.transform;
+                theTrafficManager.PlayerCar = truck.transform;
             }
             theControllsHandler.SwitchEnabledStateButton(false);
             theDriver = Singleton<CustomizationManager>.Instance.CurrentDriver.InstantiateDriverClass();
@@ -389,26 +389,26 @@ public class LevelHandler : MonoBehaviour
             // turns on only the spot that is currently needed. Null car spots are skipped.
             for (int i = 0; i < currentLevel.TheLevelParts.Count; i++)
             {
-                LevelPart x = currentLevel.TheLevelParts[i];
-                for (int q = 0; q < x.carParkingSpot.Length; q++)
+                LevelPart levelPart = currentLevel.TheLevelParts[i];
+                for (int q = 0; q < levelPart.carParkingSpot.Length; q++)
                 {
-                    ParkingSpotTrigger trigger = x.carParkingSpot[q];
+                    ParkingSpotTrigger trigger = levelPart.carParkingSpot[q];
                     if (trigger == null) continue;
                     trigger.theLevelManager = this;
                     trigger.gameObject.SetActive(false);
                 }
-                if (x.truckParkingSpot != null)
+                if (levelPart.truckParkingSpot != null)
                 {
-                    x.truckParkingSpot.theLevelManager = this;
-                    x.truckParkingSpot.gameObject.SetActive(false);
+                    levelPart.truckParkingSpot.theLevelManager = this;
+                    levelPart.truckParkingSpot.gameObject.SetActive(false);
 
                 }
                 // The total time is the sum of every part's time. For example, three parts of 60,
                 // 45 and 30 seconds give 135.
-                totalTimeForLevel += x.TimeForThisLevelPart;
+                totalTimeForLevel += levelPart.TimeForThisLevelPart;
             }
 
-            // This starts the first level part, since currentLevelNum is 0 here.
+            // This starts the first level part, since currentLevelPartIndex is 0 here.
             SetNextParkingSpot();
             CheckMissions(Mission.CheckTime.CheckAtStartOfGame);
         }
@@ -422,16 +422,16 @@ public class LevelHandler : MonoBehaviour
         currentLevelState = LevelState.InGame;
     }
 
-    private void setCameraPositionEvent(Bus_UI.SelectCameraEvent e)
+    private void HandleSelectCameraEvent(Bus_UI.SelectCameraEvent e)
     {
         // The new index is applied only if it falls inside the current vehicle's list of view
         // points. An index past either end is ignored.
         int lowerIndex = 0;
         int upperIndex = currentPlayerVariables.TheCameraViewPoints.Length;
-        int calc = UtilityFunctions.CalculateSelectedId(e.index, e.stopAtEnd, lowerIndex, upperIndex, e.addToCurrentSelectedId, cameraPosition);
-        if (calc >= lowerIndex && calc < upperIndex)
+        int selectedIndex = UtilityFunctions.CalculateSelectedId(e.index, e.stopAtEnd, lowerIndex, upperIndex, e.addToCurrentSelectedId, cameraPosition);
+        if (selectedIndex >= lowerIndex && selectedIndex < upperIndex)
         {
-            setCameraPosition(calc);
+            setCameraPosition(selectedIndex);
         }
     }
 
@@ -492,7 +492,7 @@ public class LevelHandler : MonoBehaviour
         }
     }
 
-    private void HandleThroughLightEvent(ThroughRedLightEvent e)
+    private void HandleThroughRedLight(ThroughRedLightEvent e)
     {
         if (currentLevelPart != null)
         {
@@ -648,7 +648,7 @@ public class LevelHandler : MonoBehaviour
                 {
                     UtilityFunctions.ChangeActiveState(currentLevelPart.carParkingSpot[0].gameObject, false);
                     theControllsHandler.SwitchEnabledStateButton(false);
-                    currentLevelNum++;
+                    currentLevelPartIndex++;
                     RewardPlayerIsOnTime();
                     SetNextParkingSpot();
                 }
@@ -660,7 +660,7 @@ public class LevelHandler : MonoBehaviour
                         theControllsHandler.SwitchEnabledStateButton(true);
                     }
                     // Each unloaded car pays the part's money. It hides its spot, freezes the car
-                    // and clears carController, so the next call to GetCarFromTruck fetches the
+                    // and clears carFromTruck, so the next call to GetCarFromTruck fetches the
                     // next car.
                     if (sender.parkingType == ParkingSpotTrigger.ParkingType.Car)
                     {
@@ -672,8 +672,8 @@ public class LevelHandler : MonoBehaviour
                         // refers to the car just parked.
                         UtilityFunctions.ChangeActiveState(currentLevelPart.carParkingSpot[currentCar].gameObject, false);
                         currentCar++;
-                        DisableRigidBody(carController.Controller, true);
-                        carController = null;
+                        DisableRigidBody(carFromTruck.Controller, true);
+                        carFromTruck = null;
                         Singleton<AudioManager>.Instance.PlayCheckPoint();
                         Invoke("SetNextParkingSpot", 1.5f);
                     }
@@ -688,8 +688,8 @@ public class LevelHandler : MonoBehaviour
     {
         if (index > currentLevel.TheLevelParts.Count)
         {
-            currentLevelPart = currentLevel.TheLevelParts[currentLevelNum];
-            currentLevelNum = index;
+            currentLevelPart = currentLevel.TheLevelParts[currentLevelPartIndex];
+            currentLevelPartIndex = index;
         }
     }
 
@@ -700,7 +700,7 @@ public class LevelHandler : MonoBehaviour
     {
         // When the parts are exhausted, this path ends the level instead of indexing past the
         // list.
-        if (currentLevelNum >= currentLevel.TheLevelParts.Count)
+        if (currentLevelPartIndex >= currentLevel.TheLevelParts.Count)
         {
             DisableRigidBody(currentController, true);
             EndLevel(true);
@@ -708,10 +708,10 @@ public class LevelHandler : MonoBehaviour
         }
 
         pauzeTimer = false;
-        currentLevelPart = currentLevel.TheLevelParts[currentLevelNum];
+        currentLevelPart = currentLevel.TheLevelParts[currentLevelPartIndex];
         // This is the number of stops still to visit. For example, with 4 parts and
-        // currentLevelNum at 1, it shows 3.
-        int amountOfLevelsToGo = currentLevel.TheLevelParts.Count - currentLevelNum;
+        // currentLevelPartIndex at 1, it shows 3.
+        int amountOfLevelsToGo = currentLevel.TheLevelParts.Count - currentLevelPartIndex;
         UpdateStopText(amountOfLevelsToGo);
 
         switch (currentLevelPart.parkingType)
@@ -739,8 +739,8 @@ public class LevelHandler : MonoBehaviour
                     theControllsHandler.SwitchBlinkingButton(true);
                     pauzeTimer = true;
                     RewardPlayerIsOnTime();
-                    // The post-increment is what advances currentLevelNum to the next part here.
-                    SetCurrentLevel(currentLevelNum++);
+                    // The post-increment is what advances currentLevelPartIndex to the next part here.
+                    SetCurrentLevel(currentLevelPartIndex++);
                 }
                 break;
             case Level.ParkingType.ParkSpot:
@@ -759,13 +759,13 @@ public class LevelHandler : MonoBehaviour
                 }
                 else
                 {
-                    if (carController == null)
+                    if (carFromTruck == null)
                     {
-                        carController = truckPlayerVariables.GetCarFromTruck();
+                        carFromTruck = truckPlayerVariables.GetCarFromTruck();
                     }
-                    if (carController != null && currentCar < currentLevelPart.carParkingSpot.Length && currentLevelPart.carParkingSpot[currentCar] != null)
+                    if (carFromTruck != null && currentCar < currentLevelPart.carParkingSpot.Length && currentLevelPart.carParkingSpot[currentCar] != null)
                     {
-                        SetNewController(carController.Controller);
+                        SetNewController(carFromTruck.Controller);
                         UtilityFunctions.ChangeActiveState(currentLevelPart.truckParkingSpot.gameObject, false);
                         UtilityFunctions.ChangeActiveState(currentLevelPart.carParkingSpot[currentCar].gameObject, true);
                         currentPlayerVariables.TheDirectionalArrow.Target = currentLevelPart.carParkingSpot[currentCar].transform;
@@ -777,16 +777,16 @@ public class LevelHandler : MonoBehaviour
                         pauzeTimer = true;
                         theControllsHandler.SwitchBlinkingButton(true);
                         RewardPlayerIsOnTime();
-                        // The post-increment moves currentLevelNum to the next part, as in the
+                        // The post-increment moves currentLevelPartIndex to the next part, as in the
                         // loading case.
-                        SetCurrentLevel(currentLevelNum++);
+                        SetCurrentLevel(currentLevelPartIndex++);
                     }
                 }
                 break;
         }
 
         // This check is repeated because the branches above may have advanced past the last part.
-        if (currentLevelNum >= currentLevel.TheLevelParts.Count)
+        if (currentLevelPartIndex >= currentLevel.TheLevelParts.Count)
         {
             DisableRigidBody(currentController, true);
             EndLevel(true);
@@ -1051,9 +1051,9 @@ public class LevelHandler : MonoBehaviour
         // The list is walked backwards and null entries are skipped.
         for (int i = passengersInWorld.Count - 1; i >= 0; i--)
         {
-            Traffic.Passenger x = passengersInWorld[i];
-            if (x != null)
-                DestroyImmediate(x.gameObject);
+            Traffic.Passenger passenger = passengersInWorld[i];
+            if (passenger != null)
+                DestroyImmediate(passenger.gameObject);
         }
 
         if (truckCarController != null)
@@ -1091,7 +1091,7 @@ public class LevelHandler : MonoBehaviour
         brakePenaltyReceived = false;
         currentCar = 0;
         onTime = 0;
-        currentLevelNum = 0;
+        currentLevelPartIndex = 0;
     }
 
     private enum LevelState
