@@ -784,13 +784,13 @@ public class CarCustomization : ScriptableObject
 		{
 			int carPaintsLength = CarPaints.Length;
 			
-			int kek = 0;
+			int paintIndex = 0;
 			
 			// An unparsable index reads as 0. The index is not range-checked, but CustomizePaint
 			// ignores an index outside the list.
-			int.TryParse(tempStrings[0], out kek);
+			int.TryParse(tempStrings[0], out paintIndex);
 			
-			CurrentCarPaintIndex = kek;
+			CurrentCarPaintIndex = paintIndex;
 			
 			for (int i = 1; i < length; i++) 
 			{

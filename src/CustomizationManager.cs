@@ -72,7 +72,7 @@ public class CustomizationManager : Singleton<CustomizationManager>
 	}
 
 	/// <summary>
-	/// Not used anywhere in this code.
+	/// The kind of customization picked in the garage.
 	/// </summary>
 	public enum TypeOfCustomization
 	{

@@ -23,15 +23,11 @@ public class DriverCustomization : ScriptableObject
 	
 	public AnimatedPerson InstantiateDriverClass()
 	{
-		AnimatedPerson driver = this.InstantiateDriver().GetComponent<AnimatedPerson>();
-		
-		return driver; 
+		return this.InstantiateDriver().GetComponent<AnimatedPerson>();
 	}
 	public GameObject InstantiateDriver()
 	{
-		GameObject driver = (GameObject)GameObject.Instantiate(this.driver.gameObject);
-		
-		return driver; 
+		return (GameObject)GameObject.Instantiate(this.driver.gameObject);
 	}
 	/// <summary>
 	/// Saves only the unlock flag, as "1" or "0".

@@ -46,7 +46,7 @@ namespace Bus_UI
 		/// Listeners are registered only while enabled and removed in OnDisable, so a disabled
 		/// garage ignores selection, panel and Facebook events.
 		/// </summary>
-		new void OnEnable()
+		void OnEnable()
 		{
 			EventSystem.Instance.AddListener<SelectGarageEvent>(HandleGarageEvent);
 			EventSystem.Instance.AddListener<SelectTypeOfCustomization>(HandleSelectTypeOfCustomization);
@@ -54,7 +54,7 @@ namespace Bus_UI
 			EventSystem.Instance.AddListener<WelbeVel.Events.FacebookEvent>(HandleFacebookButton);
 		}
 
-		new void OnDisable()
+		void OnDisable()
 		{
 			EventSystem.Instance.RemoveListener<SelectGarageEvent>(HandleGarageEvent);
 			EventSystem.Instance.RemoveListener<SelectTypeOfCustomization>(HandleSelectTypeOfCustomization);
@@ -146,14 +146,14 @@ namespace Bus_UI
 			// costing int.MaxValue and reads as locked.
 			int cost = int.MaxValue;
 			bool unlocked = false;
-			bool UnLockableByLikingFacebook = false;
+			bool unlockableByLikingFacebook = false;
 
 			switch (SelectedCustomization)
 			{
 				case CustomizationManager.TypeOfCustomization.Car:
 					unlocked = CustomizationManager.Instance.CurrentCar.Unlocked;
 					cost = CustomizationManager.Instance.CurrentCar.CarCost;
-					UnLockableByLikingFacebook = CustomizationManager.Instance.CurrentCar.UnlockableByLikingFacebook;
+					unlockableByLikingFacebook = CustomizationManager.Instance.CurrentCar.UnlockableByLikingFacebook;
 					break;
 				case CustomizationManager.TypeOfCustomization.Driver:
 					unlocked = CustomizationManager.Instance.CurrentDriver.Unlocked;
@@ -167,7 +167,7 @@ namespace Bus_UI
 
 			// The Facebook button shows only for a Facebook-unlockable car the player has not yet
 			// liked; drivers and paints never show it.
-			if (UnLockableByLikingFacebook && !SaveScore.Instance.LikedOnFaceBook)
+			if (unlockableByLikingFacebook && !SaveScore.Instance.LikedOnFaceBook)
 			{
 				UtilityFunctions.ChangeActiveState(facebookButton, true);
 			}

@@ -29,12 +29,12 @@ namespace Bus_UI {
 		[SerializeField]
 		private ButtonImage[] levelButtons;
 
-		new void OnEnable()
+		void OnEnable()
 		{
 			EventSystem.Instance.AddListener<SucceedSwitchLevelPackEvent>(HandleSwitchLevelPackEvent);
 		}
 
-		new void OnDisable()
+		void OnDisable()
 		{
 			EventSystem.Instance.RemoveListener<SucceedSwitchLevelPackEvent>(HandleSwitchLevelPackEvent);
 		}

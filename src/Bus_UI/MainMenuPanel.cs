@@ -36,12 +36,12 @@ namespace Bus_UI {
 
 		private bool basicShown = false;
 
-		new void OnEnable()
+		void OnEnable()
 		{
 			EventSystem.Instance.AddListener<MissionCompletionEvent>(HandleMissionCompletionEvent);
 		}
 
-		new void OnDisable()
+		void OnDisable()
 		{
 			EventSystem.Instance.RemoveListener<MissionCompletionEvent>(HandleMissionCompletionEvent);
 		}
