@@ -54,7 +54,7 @@ public class DirectionalArrow : MonoBehaviour
 	{
 		if(Target != null)
 		{
-			transform.LookAt(new Vector3 (Target.position.x, Target.position.y, Target.position.z));
+			transform.LookAt(Target.position);
 			transform.Rotate(eulerAngles);
 		}
 	}

@@ -45,8 +45,8 @@ public class HouseAd : OverrideButton
 		yield return www;
 		string[] arr = www.text.Split (new string[]{ "-vg-" }, StringSplitOptions.None);
 		if (arr.Length > 2) {
-			bannerurl = arr [1].ToString ();
-			www = new WWW (arr [2].ToString ());
+			bannerurl = arr [1];
+			www = new WWW (arr [2]);
 			bannerimg = new Texture2D (banner_width, banner_height, TextureFormat.RGB24, false);
 
 			yield return www;

@@ -107,10 +107,10 @@ public class PenaltyRewardHandler : MonoBehaviour
             {
                 displayEventText = displayTextTransform.GetComponent<Text>();
             }
-            Transform penaltyTExtTransform = this.transform.FindChild(penaltyName);
-            if (penaltyTExtTransform != null)
+            Transform penaltyTextTransform = this.transform.FindChild(penaltyName);
+            if (penaltyTextTransform != null)
             {
-                penaltyRewardText = penaltyTExtTransform.GetComponent<Text>();
+                penaltyRewardText = penaltyTextTransform.GetComponent<Text>();
             }
         }
         // Zeroing both timers restarts the grow and stay phases, even when a pop-up is already

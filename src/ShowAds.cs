@@ -2,22 +2,22 @@ using UnityEngine;
 
 public class ShowAds : MonoBehaviour {
 	
-	int tim;
-	bool StartAds;
+	int framesWaited;
+	bool waitingToStartAds;
 	void Start () {
 		PlayerPrefs.SetInt ("ShowAdsBool", 2);
-		StartAds = true;
+		waitingToStartAds = true;
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		if (StartAds)
+		if (waitingToStartAds)
 		{
-			tim++;
-			if (tim == 10)
+			framesWaited++;
+			if (framesWaited == 10)
 			{
-				tim = 0;
-				StartAds = false;
+				framesWaited = 0;
+				waitingToStartAds = false;
 				if (PlayerPrefs.GetInt("DisableAds") != 1)
 				{
 					AdmobAd.Instance ().Init ("ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX");

@@ -44,11 +44,11 @@ namespace Bus_UI
         [SerializeField]
         private Sprite angrySprite;
 
-        public void UpdateDashBoardKMPerHour(float amountOfKilometers)
+        public void UpdateDashBoardKMPerHour(float kilometersPerHour)
         {
             if (kmCounter != null)
             {
-                kmCounter.text = amountOfKilometers.ToString("F0");
+                kmCounter.text = kilometersPerHour.ToString("F0");
             }
         }
 
@@ -107,8 +107,8 @@ namespace Bus_UI
             // Divides by the range but does not take away the minimum, so the fraction only runs 0
             // to 1 when the minimum is 0. Example: min 0, max 10, current 5 puts the pointer
             // halfway.
-            float percentageSpeed = currentBrake / (maximumBrake - minimumBrake);
-            brakePointer.rectTransform.localPosition = brakeStart + percentageSpeed * (brakeEnd - brakeStart);
+            float brakeFraction = currentBrake / (maximumBrake - minimumBrake);
+            brakePointer.rectTransform.localPosition = brakeStart + brakeFraction * (brakeEnd - brakeStart);
         }
 
         public void UpdateGold(int gold)
@@ -123,9 +123,7 @@ namespace Bus_UI
                 {
                     goldEarnedText.color = positiveGold;
                 }
-                StringBuilder builder = new StringBuilder();
-                builder.Append(gold.ToString());
-                goldEarnedText.text = builder.ToString();
+                goldEarnedText.text = gold.ToString();
                 // The dollar label only changes color; its text is left alone.
                 if (goldEarnedDollarText != null)
                 {

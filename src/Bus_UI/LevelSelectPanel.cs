@@ -42,16 +42,15 @@ namespace Bus_UI {
 
 		void Start()
 		{
-			LevelPack theLevelPack = GameManager.Instance.CurrentLevelPack;
-			ShowLevel(theLevelPack);
+			ShowLevelPack(GameManager.Instance.CurrentLevelPack);
 		}
 
 		void HandleSwitchLevelPackEvent(SucceedSwitchLevelPackEvent e)
 		{
-			ShowLevel(e.SwitchedLevelPack);
+			ShowLevelPack(e.SwitchedLevelPack);
 		}
 
-		void ShowLevel(LevelPack theLevelPack)
+		void ShowLevelPack(LevelPack theLevelPack)
 		{
 			// A null pack leaves the previous pack's image, colours and buttons on screen.
 			if (theLevelPack != null)

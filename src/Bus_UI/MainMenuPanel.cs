@@ -90,7 +90,7 @@ namespace Bus_UI {
 			missionTitle.text = _theMission.NameOfMission;
 			missionRewardInGold.text = _theMission.MissionRewardInGold().ToString();
 
-			bool missionIsCompleted = _theMission.CompletedState == Mission.Completion.Completed ? true : false;
+			bool missionIsCompleted = _theMission.CompletedState == Mission.Completion.Completed;
 			foreach (GameObject go in turnOnObjectsWhenMissionIsCompleted)
 			{
 				UtilityFunctions.ChangeActiveState(go, missionIsCompleted);
