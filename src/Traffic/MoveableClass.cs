@@ -90,8 +90,8 @@ namespace Traffic
             if (targetDir != Vector3.zero)
             {
                 Quaternion targetRotation = Quaternion.LookRotation(targetDir);
-                float rotationSpeed = this.rotationSpeed * Time.deltaTime;
-                myTransform.rotation = Quaternion.Lerp(myTransform.rotation, targetRotation, rotationSpeed);
+                float rotationStep = this.rotationSpeed * Time.deltaTime;
+                myTransform.rotation = Quaternion.Lerp(myTransform.rotation, targetRotation, rotationStep);
             }
         }
 

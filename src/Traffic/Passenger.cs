@@ -37,8 +37,8 @@ namespace Traffic
                 if (targetDir != Vector3.zero)
                 {
                     Quaternion targetRotation = Quaternion.LookRotation(targetDir);
-                    float rotationSpeed = this.rotationSpeed * Time.deltaTime;
-                    transform.rotation = Quaternion.Lerp(transform.rotation, targetRotation, rotationSpeed);
+                    float rotationStep = this.rotationSpeed * Time.deltaTime;
+                    transform.rotation = Quaternion.Lerp(transform.rotation, targetRotation, rotationStep);
                 }
 
                 if (distCovered >= 0.95f)
@@ -62,18 +62,18 @@ namespace Traffic
         {
             this.path = new List<Vector3>();
             Transform startNode = nodes[0];
-            Vector3 forward = startNode.InverseTransformPoint(transform.position);
+            Vector3 localOffset = startNode.InverseTransformPoint(transform.position);
             // Removes the offset along the first node's forward axis, so the walk begins in line
             // with that node.
-            Vector3 start = transform.position - startNode.forward * forward.z;
+            Vector3 start = transform.position - startNode.forward * localOffset.z;
             this.path.Add(start);
             for (int i = 0; i < nodes.Length; i++)
             {
                 this.path.Add(nodes[i].position);
             }
             Transform endNode = nodes[nodes.Length - 1];
-            forward = endNode.InverseTransformPoint(mySeat.placeToSit.position);
-            start = endNode.position + endNode.forward * forward.z;
+            localOffset = endNode.InverseTransformPoint(mySeat.placeToSit.position);
+            start = endNode.position + endNode.forward * localOffset.z;
             this.path.Add(start);
             path.Add(mySeat.placeToSit.position);
 

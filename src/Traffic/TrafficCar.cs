@@ -22,7 +22,7 @@ namespace Traffic
         private bool stoppingForLight;
 
         private float timeTillNextRayCast = 1f;
-        private float baseTimetillNextRaycast = 1f;
+        private float baseTimeTillNextRayCast = 1f;
         private Rigidbody myRigidBody;
         private float speedIncreasePerSecond = 25f;
         private float baseSpeedIncreasePerSecond = float.PositiveInfinity;
@@ -54,7 +54,7 @@ namespace Traffic
             this.currentStoppingForTrafficLight = null;
             this.currentTrafficLights.Clear();
 
-            this.timeTillNextRayCast = baseTimetillNextRaycast;
+            this.timeTillNextRayCast = baseTimeTillNextRayCast;
 
             this.myRigidBody = GetComponent<Rigidbody>();
             if (this.myRigidBody != null)
@@ -73,12 +73,12 @@ namespace Traffic
 
                 if (this.timeTillNextRayCast <= 0)
                 {
-                    this.timeTillNextRayCast = this.baseTimetillNextRaycast;
+                    this.timeTillNextRayCast = this.baseTimeTillNextRayCast;
                     CheckForObstacles();
                 }
             }
 
-            bool checkForLight = false;
+            bool closedLightFound = false;
             // The car stops for the first closed light among all the triggers it is inside.
             foreach (TrafficLight trafficLight in this.currentTrafficLights)
             {
@@ -89,13 +89,13 @@ namespace Traffic
                         this.currentStoppingForTrafficLight = trafficLight;
                     }
 
-                    checkForLight = true;
+                    closedLightFound = true;
                     break;
                 }
             }
 
             // The light is passable again.
-            if (!checkForLight)
+            if (!closedLightFound)
             {
                 if (this.stoppingForLight)
                 {

@@ -2,7 +2,7 @@
  * Base traffic light whose Passable state follows the TrafficLightGroups it belongs to, and which
  * reports players passing through its trigger. CheckIfTurnedOn recomputes the state from the
  * groups, and SwitchLights updates subclass visuals only when that state changes. OnTriggerEnter
- * raises TrafficLightCollisonEvent for every collider and counts Player colliders. When a Player
+ * raises TrafficLightCollisionEvent for every collider and counts Player colliders. When a Player
  * collider leaves, CheckIfOnRightSide raises ThroughGreenLightEvent on green, or a
  * ThroughRedLightEvent on red, through the event system's Instance.
  */
@@ -15,7 +15,7 @@ namespace Traffic
     {
         public delegate void TrafficLightCollision(Collider _collider, TrafficLight _theTrafficLight);
 
-        public event TrafficLightCollision TrafficLightCollisonEvent;
+        public event TrafficLightCollision TrafficLightCollisionEvent;
 
         [SerializeField]
         private Transform border;
@@ -29,7 +29,7 @@ namespace Traffic
         /// Limits red-light events while Player colliders remain inside: it is set on the first red
         /// exit and cleared when the count reaches zero.
         /// </summary>
-        private bool playerPenaltilizied;
+        private bool playerPenalized;
 
         private List<TrafficLightGroup> theGroupsIBelongTo = new List<TrafficLightGroup>();
         protected bool passable = true;
@@ -121,15 +121,15 @@ namespace Traffic
 
         #endregion
 
-        #region Unimplemented Unity messages
+        #region Unity messages
 
         /// <summary>
-        /// Calls the events used by CheckPoint.cs EventListener.
+        /// Raises TrafficLightCollisionEvent for every collider and counts Player colliders.
         /// </summary>
         public virtual void OnTriggerEnter(Collider other)
         {
-            if (TrafficLightCollisonEvent != null)
-                TrafficLightCollisonEvent(other, this);
+            if (TrafficLightCollisionEvent != null)
+                TrafficLightCollisionEvent(other, this);
             
             if (other.tag == "Player")
                 playersEntered++;
@@ -146,7 +146,7 @@ namespace Traffic
                 {                    
                     // Cleared before the check below, so the last Player collider to leave can
                     // raise the red event even if an earlier one did.
-                    playerPenaltilizied = false;
+                    playerPenalized = false;
                 }
                 
                 CheckIfOnRightSide(other.transform);
@@ -159,9 +159,9 @@ namespace Traffic
             if(passable)
                 WelbeVel.Events.EventSystem.Instance.Raise(new ThroughGreenLightEvent());
             
-            if (!passable && !playerPenaltilizied)
+            if (!passable && !playerPenalized)
             {
-                playerPenaltilizied = true;
+                playerPenalized = true;
                 // Only a player whose position lies on the negative local x side of the light is
                 // penalised. The flag is set either way, so an exit on the other side also blocks
                 // red events from other Player colliders still inside.

@@ -39,7 +39,7 @@ namespace Traffic
         /// <summary>
         /// Traffic light groups that are not allowed to be active at the second switch.
         /// </summary>
-        private List<TrafficLightGroup> inactiveTrafficLightGroup;
+        private List<TrafficLightGroup> inactiveTrafficLightGroups;
         /// <summary>
         /// A list of all trafficlights in the game.
         /// </summary>
@@ -109,7 +109,7 @@ namespace Traffic
 
             AddTrafficLightGroup(traffic);
 
-            AddAdditionalTrafficLightgroups();
+            AddAdditionalTrafficLightGroups();
         }
 
         /// <summary>
@@ -118,13 +118,13 @@ namespace Traffic
         /// <param name="traffic"></param>
         public void ForceLightsNotPassable(TrafficLightGroup traffic)
         {
-            // The group is marked inactive first, so AddAdditionalTrafficLightgroups skips it even
+            // The group is marked inactive first, so AddAdditionalTrafficLightGroups skips it even
             // if it is queued.
             ResetTrafficList();
 
-            this.inactiveTrafficLightGroup.Add(traffic);
+            this.inactiveTrafficLightGroups.Add(traffic);
 
-            AddAdditionalTrafficLightgroups();
+            AddAdditionalTrafficLightGroups();
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Traffic
                     // and the later loop that sets it not passable would win.
                     if (cancelledOutTraffic != theChosenGroup)
                     {
-                        this.inactiveTrafficLightGroup.Add(cancelledOutTraffic);
+                        this.inactiveTrafficLightGroups.Add(cancelledOutTraffic);
                         // listLength only drops when the group was still in the pool, so a
                         // conflict that was already removed is not counted twice.
                         if (theGroups.Remove(cancelledOutTraffic))
@@ -210,7 +210,7 @@ namespace Traffic
 
                     ResetTrafficList();
 
-                    AddAdditionalTrafficLightgroups();
+                    AddAdditionalTrafficLightGroups();
                 }
             }
 
@@ -224,7 +224,7 @@ namespace Traffic
         /// <summary>
         /// Add traffic that can go forward.
         /// </summary>
-        private void AddAdditionalTrafficLightgroups()
+        private void AddAdditionalTrafficLightGroups()
         {
             // A group is added only when it is not held red and none of the groups it cancels out
             // are active. Groups that pass this check become active in queue order.
@@ -232,7 +232,7 @@ namespace Traffic
             {
                 TrafficLightGroup trafficGroup = nextTrafficLightGroups[i];
 
-                if (!this.inactiveTrafficLightGroup.Contains(trafficGroup))
+                if (!this.inactiveTrafficLightGroups.Contains(trafficGroup))
                 {
                     // Make sure no other traffic is cancelled out.
                     bool add = true;
@@ -268,14 +268,14 @@ namespace Traffic
             // inactive list more than once.
             foreach (TrafficLightGroup trafficGroup in theTrafficLightGroup.CancelsOutTheseTrafficGroups)
             {
-                this.inactiveTrafficLightGroup.Add(trafficGroup);
+                this.inactiveTrafficLightGroups.Add(trafficGroup);
             }
         }
 
         private void ResetTrafficList()
         {
             this.activeTrafficLightGroups = new List<TrafficLightGroup>();
-            this.inactiveTrafficLightGroup = new List<TrafficLightGroup>();
+            this.inactiveTrafficLightGroups = new List<TrafficLightGroup>();
         }
 
         /// <summary>
@@ -290,7 +290,7 @@ namespace Traffic
                 trafficLightGroup.Passable = true;
             }
 
-            foreach (TrafficLightGroup trafficLightGroup in inactiveTrafficLightGroup)
+            foreach (TrafficLightGroup trafficLightGroup in inactiveTrafficLightGroups)
             {
                 trafficLightGroup.Passable = false;
             }
@@ -311,7 +311,7 @@ namespace Traffic
             {
                 foreach (TrafficLight traffic in this.allTrafficLights)
                 {
-                    traffic.TrafficLightCollisonEvent += HandleTrafficLightCollision;
+                    traffic.TrafficLightCollisionEvent += HandleTrafficLightCollision;
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace Traffic
             {
                 foreach (TrafficLight traffic in this.allTrafficLights)
                 {
-                    traffic.TrafficLightCollisonEvent -= HandleTrafficLightCollision;
+                    traffic.TrafficLightCollisionEvent -= HandleTrafficLightCollision;
                 }
             }
         }

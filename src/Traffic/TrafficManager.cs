@@ -85,10 +85,9 @@ namespace Traffic
 		{
 			if (theTraffic.PrefabsLength > 0)
 			{
-				int amountOfTraffic = theTraffic.AmountOfTrafficInGame - 1;
 				// Iterates backwards because entries can be removed from TrafficInGame during the
 				// loop.
-				for (int i = amountOfTraffic; i >= 0; i--)
+				for (int i = theTraffic.AmountOfTrafficInGame - 1; i >= 0; i--)
 				{
 					TrafficClass traffic = theTraffic.TrafficInGame[i];
 

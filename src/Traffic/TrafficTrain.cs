@@ -143,15 +143,15 @@ namespace Traffic
 			{
 				base.TrafficUpdate();
 
-				// Starts at -1 so the count equals the index of the last finished cart; the
+				// Starts at -1 and ends as the index of the last finished cart; the
 				// loop below destroys and removes indices 0 up to that value, so a finished cart goes.
-				int amountOfCarts = -1;
+				int lastFinishedCartIndex = -1;
 				for (int i = 0; i < myTrainCarts.Count; i++)
 				{
 					TrafficTrainCart theCart = myTrainCarts[i];
 					if (theCart.ReachedEnd)
 					{
-						amountOfCarts++;
+						lastFinishedCartIndex++;
 					}
 					else
 					{
@@ -165,7 +165,7 @@ namespace Traffic
 					}
 				}
 
-				for (int i = amountOfCarts; i >= 0; i--)
+				for (int i = lastFinishedCartIndex; i >= 0; i--)
 				{
 					Destroy(myTrainCarts[i].gameObject);
 					myTrainCarts.RemoveAt(i);
@@ -192,9 +192,9 @@ namespace Traffic
 			if (!reachedEnd)
 			{
 				// Every cart gets each new line queued, so it follows the engine's route.
-				foreach (TrafficTrainCart currentCarts in myTrainCarts)
+				foreach (TrafficTrainCart cart in myTrainCarts)
 				{
-					currentCarts.NextLines.Add(currentLine);
+					cart.NextLines.Add(currentLine);
 				}
 			}
 		}

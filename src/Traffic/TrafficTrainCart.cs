@@ -27,15 +27,15 @@ namespace Traffic
 
 		public void Awake()
 		{
-			Collider cart = GetComponent<Collider>();
-			myBounds = cart.bounds;
+			Collider cartCollider = GetComponent<Collider>();
+			myBounds = cartCollider.bounds;
 		}
 
-		public void MoveCart(float TimeMoved)
+		public void MoveCart(float timeMoved)
 		{
 			if (!reachedEnd)
 			{
-				Move(TimeMoved);
+				Move(timeMoved);
             }
 		}
 
