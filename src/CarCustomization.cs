@@ -373,7 +373,7 @@ public class CarCustomization : ScriptableObject
 		
 		// Every Customize method reads currentBehaviour, so this must be set before CustomizeCar
 		// runs.
-		currentBehaviour = UtilityFunctions.ForceSaveComponent<CustomizeBehaviour>(Car);
+		currentBehaviour = UtilityFunctions.ForceSafeComponent<CustomizeBehaviour>(Car);
 		
 		CustomizeCar(true, selectedPaint, selectedDecal, selectedRoofAccesory, selectedWheel, wheelColor, selectedGlass, selectedNeon, licensePlateText);
 		

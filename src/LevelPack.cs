@@ -61,13 +61,13 @@ public class LevelPack : ScriptableObject
 
         if (levelPartsCount >= 1)
         {
-            var currentPart = 0;
+            var unlockFlag = 0;
 
             // A flag that does not parse leaves Unlocked as it was; any nonzero number unlocks the
             // pack.
-            if (int.TryParse(levelParts[0], out currentPart))
+            if (int.TryParse(levelParts[0], out unlockFlag))
             {
-                if (currentPart == 0)
+                if (unlockFlag == 0)
                     Unlocked = false;
                 else
                     Unlocked = true;
@@ -77,15 +77,15 @@ public class LevelPack : ScriptableObject
 
             for (int i = 1; i < levelPartsCount; i++)
             {
-                var variables = levelParts[i].Split("="[0]);
-                var length = variables.Length;
+                var indexAndData = levelParts[i].Split("="[0]);
+                var length = indexAndData.Length;
 
                 // Some parts are skipped and leave their level unchanged: those with a bad or
                 // out-of-range index, and those whose level data contains "=" and so splits into
                 // more than two pieces.
-                var currentIndexOfVar = 0;
-                if (length == 2 && int.TryParse(variables[0], out currentIndexOfVar) && currentIndexOfVar >= 0 && currentIndexOfVar < levelsOfThisPackCount)
-                    levelsOfThisPack[currentIndexOfVar].SetData(variables[1]);
+                var levelIndex = 0;
+                if (length == 2 && int.TryParse(indexAndData[0], out levelIndex) && levelIndex >= 0 && levelIndex < levelsOfThisPackCount)
+                    levelsOfThisPack[levelIndex].SetData(indexAndData[1]);
             }
         }
 	}

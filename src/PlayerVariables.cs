@@ -222,14 +222,14 @@ public class PlayerVariables : MonoBehaviour
 
 	public void InitializeParkingSpots()
 	{
-		foreach(LoadCarTrigger cache in loadCarTrigger)
+		foreach(LoadCarTrigger trigger in loadCarTrigger)
 		{
-			if(cache != null)
+			if(trigger != null)
 			{
 				// Gives each trigger a reference back to this truck and hides it until
 				// setParkingSpotActive shows it.
-				cache.playerVar = this;
-				cache.gameObject.SetActive(false);
+				trigger.playerVar = this;
+				trigger.gameObject.SetActive(false);
 			}
 		}
 	}

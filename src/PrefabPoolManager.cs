@@ -67,14 +67,14 @@ public class PrefabPoolManager : Singleton<PrefabPoolManager>
 		
 		if( instance == null )
 		{
-			GameObject newPrefab = Instantiate<GameObject>( prefab.gameObject );
+			GameObject newInstance = Instantiate<GameObject>( prefab.gameObject );
 			// Drops Unity's "(Clone)" suffix so the instance name matches the prefab name.
-			newPrefab.name = prefab.name;
+			newInstance.name = prefab.name;
 			// Parenting to the singleton keeps pooled cars alive across scene loads, since
 			// Singleton marks its root DontDestroyOnLoad.
-			newPrefab.transform.parent = this.transform;
+			newInstance.transform.parent = this.transform;
 			
-			instance = newPrefab.GetComponent<TrafficClass>();
+			instance = newInstance.GetComponent<TrafficClass>();
 			
 			trafficList.Add( instance );
 		}

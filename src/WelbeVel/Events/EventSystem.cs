@@ -31,16 +31,16 @@ namespace WelbeVel.Events
                 return;
             // The cast is valid because Raise only calls wrappers stored under the event's own
             // type.
-            EventDelegate f = (e) => { del((T)e); } ;
-            delegateLookup[del] = f;
-            EventDelegate d;
-            if (delegates.TryGetValue(typeof(T), out d))
+            EventDelegate internalDelegate = (e) => { del((T)e); } ;
+            delegateLookup[del] = internalDelegate;
+            EventDelegate existingDelegate;
+            if (delegates.TryGetValue(typeof(T), out existingDelegate))
             {
-                delegates[typeof(T)] = d = (EventDelegate)Delegate.Combine(d, f);
+                delegates[typeof(T)] = (EventDelegate)Delegate.Combine(existingDelegate, internalDelegate);
             }
             else
             {
-                delegates[typeof(T)] = f;
+                delegates[typeof(T)] = internalDelegate;
             }
         }
 
@@ -49,19 +49,19 @@ namespace WelbeVel.Events
             EventDelegate internalDel;
             if (delegateLookup.TryGetValue(del, out internalDel))
             {
-                EventDelegate dell;
-                if (delegates.TryGetValue(typeof(T), out dell))
+                EventDelegate existingDelegate;
+                if (delegates.TryGetValue(typeof(T), out existingDelegate))
                 {
                     // When the last listener goes, the entry is removed rather than left holding
                     // null.
-                    dell -= internalDel;
-                    if (dell == null)
+                    existingDelegate -= internalDel;
+                    if (existingDelegate == null)
                     {
                         delegates.Remove(typeof(T));
                     }
                     else
                     {
-                        delegates[typeof(T)] = dell;
+                        delegates[typeof(T)] = existingDelegate;
                     }
                 }
                 delegateLookup.Remove(del);

@@ -255,7 +255,7 @@ public class UtilityFunctions
 	/// <summary>
 	/// Get component from gameobject and show a debug error if non existing. In that case create one.
 	/// </summary>
-	public static C ForceSaveComponent<C>( GameObject parent ) where C : Component
+	public static C ForceSafeComponent<C>( GameObject parent ) where C : Component
 	{
 		// Logs an error and then still adds the component, so a caller always gets a non-null
 		// result.
@@ -390,4 +390,4 @@ public class UtilityFunctions
 		return returnId;
 	}
 
-} // utilityFunctions
+} // UtilityFunctions
