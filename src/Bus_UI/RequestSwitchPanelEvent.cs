@@ -3,7 +3,7 @@ using WelbeVel.Events;
 namespace Bus_UI
 {
     /// <summary>
-    /// Asks for a panel change; Toggle says whether to show or hide it.
+    /// Asks for a panel change; with Toggle, asking for the current panel goes back to the previous one.
     /// </summary>
     public class RequestSwitchPanelEvent : UIEvent
     {

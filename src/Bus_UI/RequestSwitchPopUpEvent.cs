@@ -3,7 +3,7 @@ using WelbeVel.Events;
 namespace Bus_UI
 {
     /// <summary>
-    /// Asks to show or hide a popup; Toggle says which.
+    /// Asks for a popup change; with Toggle, asking for the current popup goes back to the previous one.
     /// </summary>
     public class RequestSwitchPopUpEvent : UIEvent
     {
